@@ -1,6 +1,6 @@
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
-using MineRia;
+using BLSoft;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;

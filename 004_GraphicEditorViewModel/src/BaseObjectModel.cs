@@ -11,10 +11,10 @@ using Sybefen.GraphicSDK;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 using Sybefen.GraphicSDK.Serialization;
 using GraphicEditor.Core;
-using NormeVex;
-using NormeVex.ViewModel;
-using NormeVex.Collections;
-using NormeVex.Extensions;
+using RMUtility;
+using RMUtility.ViewModel;
+using RMUtility.Collections;
+using RMUtility.Extensions;
 using GraphicEditor.ViewModel.Undo;
 
 namespace GraphicEditor.ViewModel

@@ -15,13 +15,13 @@ namespace GraphicEditor.ViewModel
         {
             // Clamping keeps out-of-range input in 0-255; for example 1.5 gives 255 and 0.5 gives
             // floor(127.5) = 127.
-            double v = NormeVex.Extensions.ExtensionMethods.Clamp(val, 0.0, 1.0);
+            double v = RMUtility.Extensions.ExtensionMethods.Clamp(val, 0.0, 1.0);
             // Flooring means only exactly 1.0 maps to 255.
             return (byte)Math.Floor(255 * v);
         }
         public static double ConvertColorChannel(this byte val)
         {
-            byte ret = NormeVex.Extensions.ExtensionMethods.Clamp(val, (byte)0, (byte)255);
+            byte ret = RMUtility.Extensions.ExtensionMethods.Clamp(val, (byte)0, (byte)255);
             // Byte to fraction, for example 127 gives about 0.498, so a round trip through both
             // overloads can drop one step.
             return ret / 255.0;

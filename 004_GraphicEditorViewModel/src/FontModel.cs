@@ -6,10 +6,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Sybefen.GraphicSDK;
 using GraphicEditor.Core;
-using NormeVex;
-using NormeVex.Collections;
-using NormeVex.IOWrapper;
-using NormeVex.ViewModel;
+using RMUtility;
+using RMUtility.Collections;
+using RMUtility.IOWrapper;
+using RMUtility.ViewModel;
 using FontStyle = Sybefen.GraphicSDK.FontStyle;
 
 namespace GraphicEditor.ViewModel

@@ -1,12 +1,12 @@
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
-using MineRia;
+using BLSoft;
 using GraphicEditor.Core;
 using GraphicEditor.ViewModel.Brains;
 using Newtonsoft.Json;
-using NormeVex;
-using NormeVex.Collections;
-using NormeVex.ViewModel;
+using RMUtility;
+using RMUtility.Collections;
+using RMUtility.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Media;
 using Sybefen.GraphicSDK;
 using GraphicEditor.Core;
-using NormeVex.ViewModel;
+using RMUtility.ViewModel;
 
 namespace GraphicEditor.ViewModel
 {

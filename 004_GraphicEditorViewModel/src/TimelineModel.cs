@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sybefen.GraphicSDK;
-using NormeVex;
-using NormeVex.Collections;
-using NormeVex.IOWrapper;
-using NormeVex.ViewModel;
+using RMUtility;
+using RMUtility.Collections;
+using RMUtility.IOWrapper;
+using RMUtility.ViewModel;
 
 namespace GraphicEditor.ViewModel
 {

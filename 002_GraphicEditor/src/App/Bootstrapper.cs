@@ -1,4 +1,4 @@
-using MineRia;
+using BLSoft;
 using GraphicEditor.App.ViewModel;
 using Nancy;
 using Nancy.Conventions;

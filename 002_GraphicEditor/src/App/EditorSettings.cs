@@ -1,4 +1,4 @@
-using MineRia;
+using BLSoft;
 using RMControls.WPF.ViewModel;
 using RMUtility;
 using RMUtility.ViewModel;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using MineRia;
+using BLSoft;
 using Telerik.Windows.Controls;
 using RMUtility.ViewModel;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
-using MineRia;
+using BLSoft;
 using Sybefen.GraphicSDK.Extensions;
 using Sybefen.ProductSDK.View;
 using Sybefen.ProductSDK.ViewModel;

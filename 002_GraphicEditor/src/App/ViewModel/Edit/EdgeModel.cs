@@ -3,7 +3,7 @@ using System.Windows.Media;
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using GraphicEditor.Core;
-using NormeVex.ViewModel;
+using RMUtility.ViewModel;
 
 namespace GraphicEditor.App.ViewModel.Edit
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using GraphicEditor.Core;
-using NormeVex;
+using RMUtility;
 
 namespace GraphicEditor.App.ViewModel.Edit
 {

@@ -9,8 +9,8 @@ using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using GraphicEditor.Core;
 using GraphicEditor.ViewModel.Edit;
-using NormeVex;
-using NormeVex.ViewModel;
+using RMUtility;
+using RMUtility.ViewModel;
 
 namespace GraphicEditor.App.ViewModel.Edit
 {
