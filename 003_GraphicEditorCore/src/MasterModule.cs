@@ -14,7 +14,7 @@ namespace GraphicEditor.Core
 	{
         /// <summary>
         /// Shared by every module instance. Each entry is read through dynamic and must carry a
-        /// numeric commandId; clients fetch entries with commandId above their "since" value.
+        /// numeric id; clients fetch entries with id above their "since" value.
         /// </summary>
         private static List<object> CommandQueue = new List<object>() ;
         /// <summary>
@@ -155,7 +155,7 @@ namespace GraphicEditor.Core
                 queueLock.EnterReadLock() ;
                 // Returns a copy, so the caller can remove the found items after the read lock is
                 // released.
-                return CommandQueue.Where(x => ((dynamic)x).commandId > since).ToArray();
+                return CommandQueue.Where(x => ((dynamic)x).id > since).ToArray();
             }
             finally
             {

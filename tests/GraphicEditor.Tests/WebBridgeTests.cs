@@ -1,0 +1,118 @@
+using System;
+using System.Diagnostics;
+using System.Dynamic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using GraphicEditor.Core;
+using Nancy.Hosting.Self;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[CollectionDefinition("WebBridge", DisableParallelization = true)]
+public class WebBridgeCollection { }
+
+/// <summary>
+/// The web bridge (CoreAccess, MasterModule) served by the Nancy stand-in on a free localhost port.
+/// </summary>
+[Collection("WebBridge")]
+public class WebBridgeTests
+{
+	private static readonly string BaseUrl = StartHost();
+
+	private static string StartHost()
+	{
+		var finder = new TcpListener(IPAddress.Loopback, 0);
+		finder.Start();
+		var url = String.Format("http://localhost:{0}/", ((IPEndPoint)finder.LocalEndpoint).Port);
+		finder.Stop();
+		GC.KeepAlive(typeof(MasterModule));
+		new NancyHost(new Uri(url)).Start();
+		return url;
+	}
+
+	private static WebClient Client()
+	{
+		return new WebClient { Encoding = Encoding.UTF8 };
+	}
+
+	private static string Get(string path)
+	{
+		using (var client = Client())
+			return client.DownloadString(BaseUrl + path);
+	}
+
+	[Fact]
+	public void Monitor_ReturnsQueuedCommandAfterSinceOnce()
+	{
+		long since = CoreAccess.GetLastCommandId();
+		CoreAccess.RenameTimeline(7, "Intro");
+
+		var command = Assert.Single(JArray.Parse(Get("monitor?since=" + since + "&timeout=1000")));
+		Assert.Equal(since + 1, (long)command["id"]);
+		Assert.Equal("rename", (string)command["method"]);
+		Assert.Equal("Intro", (string)command["data"]["name"]);
+		Assert.Equal("{}", Get("monitor?since=" + since + "&timeout=100"));
+	}
+
+	[Fact]
+	public void Monitor_WithNothingQueued_AnswersEmptyAfterTimeout()
+	{
+		var watch = Stopwatch.StartNew();
+		Assert.Equal("{}", Get("monitor?since=" + CoreAccess.GetLastCommandId() + "&timeout=300"));
+		Assert.True(watch.ElapsedMilliseconds >= 300);
+	}
+
+	[Fact]
+	public async Task Monitor_WaitingPoll_GetsCommandQueuedMeanwhile()
+	{
+		long since = CoreAccess.GetLastCommandId();
+		var poll = Task.Run(() => Get("monitor?since=" + since + "&timeout=5000"));
+		await Task.Delay(500);
+		CoreAccess.Dump();
+
+		Assert.Equal("dump", (string)JArray.Parse(await poll)[0]["method"]);
+	}
+
+	[Fact]
+	public void Current_ReturnsSnapshotWithLastCommandId()
+	{
+		MasterModule.GetCurrentProject = () =>
+		{
+			dynamic current = new ExpandoObject();
+			current.project = new { Graphics = new[] { new { Name = "Demo" } } };
+			return current;
+		};
+		CoreAccess.Reload();
+
+		var current = JObject.Parse(Get("current"));
+		Assert.Equal("Demo", (string)current["project"]["graphics"][0]["name"]);
+		Assert.Equal(CoreAccess.GetLastCommandId(), (long)current["since"]);
+	}
+
+	[Fact]
+	public void Notify_HandsCommandAndParsedBodyToFeedback()
+	{
+		string command = null;
+		object feedback = null;
+		MasterModule.ProcessClientFeedback = (name, options) => { command = name; feedback = options; };
+
+		using (var client = Client())
+			client.UploadString(BaseUrl + "notify/select", "PUT", "{\"graphicId\":3,\"ids\":[5]}");
+
+		Assert.Equal("select", command);
+		Assert.Equal(5, (long)((JObject)feedback)["ids"][0]);
+	}
+
+	[Fact]
+	public void Root_RendersEditorPageWithModelValues()
+	{
+		var page = Get("");
+
+		Assert.Contains("var root = \"" + BaseUrl.TrimEnd('/') + "/\";", page);
+		Assert.Matches(new Regex("<title>[^<@]+</title>"), page);
+		Assert.DoesNotContain("@Model", page);
+	}
+}
