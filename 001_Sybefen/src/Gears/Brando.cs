@@ -46,7 +46,7 @@ namespace Gears
         public string name { get; set; }
         public System.Drawing.Bitmap thumbnail = null;
         public bool hasNextTags = false;
-        public List<DynamicTag> dynamicTags = new List<DynamicTag>();
+        public List<DynamicTag> dynamicTags { get; set; } = new List<DynamicTag>();
         public bool inserted = true;
     }
 
@@ -86,7 +86,7 @@ namespace Gears
     }
     public class DynamicTag
     {
-        public string name = string.Empty;
+        public string name { get; set; } = string.Empty;
         public bool isText = true;
     }
     public class Brando

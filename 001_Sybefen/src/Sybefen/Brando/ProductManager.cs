@@ -27,7 +27,7 @@ namespace Sybefen.Brando
 
         public override string FormatTagName(string baseName, int? index)
         {
-            return string.Format("{0}{1}{2}", baseName, index);
+            return string.Format("{0}{1}", baseName, index);
         }
 
         /// <summary>
@@ -70,6 +70,11 @@ namespace Sybefen.Brando
         public override UserControl GetPublishControl()
         {
             return new PublishControl(this);
+        }
+
+        public override IPublisher CreatePublisher(DatabaseInfo info, IProject project, string filename, string format)
+        {
+            return new ViewModel.ProjectPublishModel(info, this, project, filename, format);
         }
 
         /// <summary>
