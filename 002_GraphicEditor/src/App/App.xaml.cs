@@ -29,6 +29,9 @@ namespace GraphicEditor.App
 			_EventWaitHandle = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset, _SingleInstanceEventName);
 			if (firstInstance)
 			{
+				// The web host listens on the port saved in the editor settings.
+				ApplicationState.Port = Settings.LoadSettings().EditorSettings.Port;
+
 				// Nancy
 				System.Threading.Tasks.Task.Factory.StartNew(() =>
 				{

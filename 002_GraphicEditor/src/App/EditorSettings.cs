@@ -91,6 +91,7 @@ namespace GraphicEditor.App
 			MainWindowSize = new Size(1600, 900);
 			MainWindowState = WindowState.Normal;
 			CurrentTheme = "light";
+			RecentProjects = new List<String>();
 		}
 
 		/// <summary>

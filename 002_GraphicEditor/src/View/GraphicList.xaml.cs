@@ -4,7 +4,6 @@ using GraphicEditor.Core;
 using System.Windows;
 using System.Windows.Controls;
 using GraphicEditor.ViewModel.Edit;
-using static GraphicEditor.ViewModel.Edit.IconViewModel;
 using System.Windows.Media;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using RM.Util.GUI.Templates;
 using ScorebugEditor.App.ViewModel;
 
 namespace GraphicEditor.View

@@ -2,13 +2,11 @@ using GraphicEditor.App.ViewModel;
 using GraphicEditor.Core;
 using System.Windows;
 using System.Windows.Controls;
-using GraphicEditor.App.ViewModel.Timeline;
 using GraphicEditor.App.ViewModel.Edit;
 using static GraphicEditor.App.ViewModel.Edit.GraphicModel;
 using Sybefen.GraphicSDK.Serialization;
 using Telerik.Windows.Controls;
 using RMUtility.ViewModel;
-using Sybefen.GraphicSDK.Objects;
 
 namespace GraphicEditor.View
 {

@@ -5,9 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Sybefen.GraphicSDK;
 using GraphicEditor.App.ViewModel.Edit;
-using Sybefen.GraphicSDK.Objects;
 using static GraphicEditor.App.ViewModel.Edit.GraphicModel;
-using static GraphicEditor.App.Custom.View.VisualChildHelper;
 
 namespace GraphicEditor.View
 {

@@ -2,14 +2,12 @@ using GraphicEditor.App.ViewModel;
 using GraphicEditor.Core;
 using System.Windows;
 using System.Windows.Controls;
-using GraphicEditor.App.ViewModel.Timeline;
 using GraphicEditor.App.ViewModel.Edit;
 using static GraphicEditor.App.ViewModel.Edit.GraphicModel;
 using Sybefen.GraphicSDK;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using GraphicEditor.App.Utility;
 
 namespace GraphicEditor.View
 {

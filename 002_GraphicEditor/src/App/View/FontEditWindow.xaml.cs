@@ -22,7 +22,7 @@ namespace GraphicEditor.App.View
         /// </summary>
         private void EditFaceColor_Click(object sender, RoutedEventArgs e) {
             var ui = sender as FrameworkElement;
-            var vm = this.DataContext as ViewModel.FontModel;
+            var vm = this.DataContext as ViewModel.Edit.FontModel;
             if (vm != null) {
                 var colorEditor = new ColorEditor { Alpha = false };
                 var initial = vm.Face.Color;
@@ -52,7 +52,7 @@ namespace GraphicEditor.App.View
         /// </summary>
         private void EditEdgeColor_Click(object sender, RoutedEventArgs e) {
             var ui = sender as FrameworkElement;
-            var vm = this.DataContext as ViewModel.FontModel;
+            var vm = this.DataContext as ViewModel.Edit.FontModel;
             if (vm != null) {
                 var colorEditor = new ColorEditor { Alpha = false };
                 var color = vm.Edge.Color;
@@ -71,7 +71,7 @@ namespace GraphicEditor.App.View
 
         private void EditShadowColor_Click(object sender, RoutedEventArgs e) {
             var ui = sender as FrameworkElement;
-            var vm = this.DataContext as ViewModel.FontModel;
+            var vm = this.DataContext as ViewModel.Edit.FontModel;
             if (vm != null) {
                 var colorEditor = new ColorEditor { Alpha = false };
                 var color = vm.Shadow.Color;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
 using BLSoft;
-using Sybefen.GraphicSDK.Extensions;
 using Sybefen.ProductSDK.View;
 using Sybefen.ProductSDK.ViewModel;
 using GraphicEditor.App.ViewModel;
@@ -29,9 +28,9 @@ namespace GraphicEditor.App.View
     {
         private GraphicEditWindow _graphicEditor;
         private ProjectSettingsWindow _projectSettingsWindow;
-        private FontEditWindow _fontEditor;
+        private GraphicEditor.View.FontEditWindow _fontEditor;
         private FontFolderEditWindow _fontFolderEditor;
-        private MaterialEditWindow _materialEditor;
+        private GraphicEditor.View.MaterialEditWindow _materialEditor;
         private MaterialFolderEditWindow _materialFolderEditor;
         private TimelineWindow _timelinesEditor;
         private TimelineEditorViewModel _timelineViewModel;
@@ -91,6 +90,7 @@ namespace GraphicEditor.App.View
             InitializeComponent();
             ModelBase.Dispatcher = Dispatcher;
             DataContext = ApplicationState.ViewModel;
+            ApplicationState.ViewFeedback = new ViewFeedback(ViewModel);
             // A missing or unreadable previous project falls back to a default project without any
             // message.
             if (_editorSettingsModel.PreviousProject == null || !LoadProjectFromFile(_editorSettingsModel.PreviousProject, true))
@@ -101,8 +101,6 @@ namespace GraphicEditor.App.View
             _editorSettingsModel.PruneRecentProjects();
             RepopulateRecentProjectsMenuUI();
 
-            ApplicationState.ViewFeedback = new ViewFeedback(ViewModel);
-            
             CreateSaveThread();
 
             ViewModel.Refresh(null, true);
@@ -319,6 +317,8 @@ namespace GraphicEditor.App.View
                 case "SelectedProject.Saved":
                 case "SelectedProject.Filename":
                     Title = GetTitle;
+                    // The web bridge serves /project/... from the selected project's folder.
+                    ApplicationState.ProjectFolder = ViewModel.SelectedProject?.ProjectFolder;
                     break;
                 // On a layout switch, the outgoing layout is written back to its own file first,
                 // so changes to that arrangement persist. The "<Save As...>" entry has no file, so
@@ -394,6 +394,31 @@ namespace GraphicEditor.App.View
         private void OnlineHelp_Click(object sender, RoutedEventArgs e)
         {
             System.Diagnostics.Process.Start("http://docs.vendor.example");
+        }
+
+        private void EditTimelines_Click(object sender, RoutedEventArgs e)
+        {
+            // The timeline editor works on the selected graphic; without one there is nothing to edit.
+            GraphicModel graphic = ViewModel.SelectedProject?.SelectedGraphicModel;
+            if (graphic != null)
+            {
+                ApplicationState.EditTimelinesHandler(graphic);
+            }
+        }
+
+        private void EditorSettings_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.EditorSettingsHandler();
+        }
+
+        private void FlowSettings_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.EditFlowConfigHandler();
+        }
+
+        private void CheckForUpdates_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.CheckForUpdatesHandler();
         }
 
         #endregion
@@ -579,6 +604,7 @@ namespace GraphicEditor.App.View
                             $"CHAM 1.0",
                             _settings.FlowSettingsModel.BackingStore)
                         {
+                            ProductManager = ApplicationState.ScorebugManager,
                             PublishControl = ApplicationState.ScorebugManager.GetPublishControl()
                         };
 
@@ -784,7 +810,7 @@ namespace GraphicEditor.App.View
                 //  and ViewWindow DataContext has be aware of it too.
                 if (_fontEditor == null)
                 {
-                    _fontEditor = new FontEditWindow {Owner = this};
+                    _fontEditor = new GraphicEditor.View.FontEditWindow {Owner = this};
                 }
                 // Same pattern as graphics: edit in place, keep a FontModel copy as the snapshot,
                 // and copy it back on Cancel.
@@ -852,7 +878,7 @@ namespace GraphicEditor.App.View
                 //  and ViewWindow DataContext has be aware of it too.
                 if (_materialEditor == null)
                 {
-                    _materialEditor = new MaterialEditWindow {Owner = this};
+                    _materialEditor = new GraphicEditor.View.MaterialEditWindow {Owner = this};
                 }
 
                 // Materials are edited only for a project that exists on disk. A new or unsaved

@@ -21,7 +21,7 @@ namespace GraphicEditor.App.View
         /// </summary>
         private void EditColor_Click(object sender, RoutedEventArgs e) {
             var ui = sender as FrameworkElement;
-            var vm = this.DataContext as ViewModel.MaterialModel;
+            var vm = this.DataContext as ViewModel.Edit.MaterialModel;
             if (vm != null) {
                 var colorEditor = new ColorEditor();
                 var initial = vm.Color;

@@ -3,12 +3,9 @@ using Telerik.Windows.Controls.GridView;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
-using Telerik.Windows.Data;
 using System.Windows.Input;
-using GraphicEditor.App.ViewModel.PrintSetup;
 using System;
 using GraphicEditor.App.ViewModel;
-using GraphicEditor.App.ViewModel.Picture;
 
 namespace GraphicEditor.App.View
 {

@@ -11,8 +11,10 @@ using System.IO;
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using RMUtility.Collections;
+using GraphicEditor.App.ViewModel.Edit;
+using GraphicEditor.ViewModel.Edit;
 
-namespace GraphicEditor.ViewModel
+namespace GraphicEditor.App.ViewModel
 {
     public static class ApplicationState
     {
@@ -28,8 +30,9 @@ namespace GraphicEditor.ViewModel
                 WebFeedback = new Brains.WebFeedback();
 
                 AvailableProducts = ProductManager.LoadProducts(null);
-                // ScorebugManager stays null when no loaded product name starts with "Chameleon".
-                ScorebugManager = AvailableProducts.FirstOrDefault(x => x.ProductName.StartsWith("Chameleon"));
+                // A product whose name starts with "Chameleon" is preferred; otherwise the first
+                // loaded product is used, and ScorebugManager stays null only when none is loaded.
+                ScorebugManager = AvailableProducts.FirstOrDefault(x => x.ProductName.StartsWith("Chameleon")) ?? AvailableProducts.FirstOrDefault();
 
                 LoadFonts();
                 GraphicEditor.Core.MasterModule.GetCurrentProject = delegate()
@@ -199,6 +202,12 @@ namespace GraphicEditor.ViewModel
             Fonts.AddRange(f);
         }
 
+        /// <summary>
+        /// The port of the local web host that serves the preview; the start sets it from the
+        /// saved editor settings.
+        /// </summary>
+        public static int Port { get; set; } = 51000;
+
         public static string ProjectFolder { get; set; }
 
         public static string ResourceFolder { get; set; }
@@ -214,5 +223,13 @@ namespace GraphicEditor.ViewModel
         public static Action<ProjectModel> ProjectSettingsHandler { get; set; }
 
         public static Action EditFlowConfigHandler { get; set; }
+
+        public static Action<FontFolderModel> RenameFontFolderHandler { get; set; }
+
+        public static Action<MaterialFolderModel> RenameMaterialFolderHandler { get; set; }
+
+        public static Action EditorSettingsHandler { get; set; }
+
+        public static Action CheckForUpdatesHandler { get; set; }
     }
 }

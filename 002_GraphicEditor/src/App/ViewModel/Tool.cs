@@ -1,7 +1,7 @@
 using Sybefen.GraphicSDK;
 using RMUtility.ViewModel;
 
-namespace GraphicEditor.ViewModel
+namespace GraphicEditor.App.ViewModel
 {
     /// <summary>
     /// Bindable description of an editor tool: its name, default value, description, object type

@@ -271,7 +271,7 @@ namespace GraphicEditor.ViewModel.Edit
         }
         
         /// <summary>
-        /// Checks NewName before a rename. It must not be blank and must differ from the NewName of
+        /// Checks NewName before a rename. It must not be blank and must differ from the Name of
         /// every sibling except this folder. On failure the message says why; on success it is
         /// empty.
         /// </summary>
@@ -282,7 +282,7 @@ namespace GraphicEditor.ViewModel.Edit
                 message = $"Name is a mandatory field";
                 return false;
             }
-            if (Parent.Folders.Where(x => x.Id != Id).Select(x => x.NewName).ToList().Contains(NewName))
+            if (Parent.Folders.Where(x => x.Id != Id).Select(x => x.Name).ToList().Contains(NewName))
             {
                 message = $"Folder {NewName} already exists";
                 return false;

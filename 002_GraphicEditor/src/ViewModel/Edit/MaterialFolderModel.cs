@@ -293,11 +293,11 @@ namespace GraphicEditor.ViewModel.Edit
 				message = "Name contains invalid characters";
 				return false;
 			}
-			// Duplicates are checked against the siblings' NewName values, not their current Name.
-			// This folder is excluded by Id. Parent must be non-null here.
-			if (Parent.Folders.Where((MaterialFolderModel x) => x.Id != Id).Select((MaterialFolderModel x) => x.NewName).ToList().Contains(NewName))
+			// Duplicates are checked against the siblings' current Name. This folder is excluded by
+			// Id. Parent must be non-null here.
+			if (Parent.Folders.Where((MaterialFolderModel x) => x.Id != Id).Select((MaterialFolderModel x) => x.Name).ToList().Contains(NewName))
 			{
-				message = string.Format("Folder {0} already exists", Name);
+				message = string.Format("Folder {0} already exists", NewName);
 				return false;
 			}
 			message = "";
@@ -307,7 +307,7 @@ namespace GraphicEditor.ViewModel.Edit
 		{
 			NotifyPropertyChanged("Name");
 			NotifyPropertyChanged("Path");
-			Project.FontsUpdated();
+			Project.MaterialsUpdated();
 			foreach (MaterialModel allMaterial in AllMaterials)
 			{
 				allMaterial.NotifyNameChanged();

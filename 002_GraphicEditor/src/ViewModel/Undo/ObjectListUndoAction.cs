@@ -6,7 +6,7 @@ namespace GraphicEditor.ViewModel.Undo
     /// <seealso cref="RMUtility.ViewModel.UndoAction" />
     class ObjectListUndoAction : RMUtility.ViewModel.UndoAction
     {
-        public object Context { get; private set; }
+        public dynamic Context { get; private set; }
 
         /// <summary>
         /// A null undo or redo callback makes that step do nothing. Each callback receives this

@@ -42,7 +42,16 @@ namespace GraphicEditor.App.ViewModel.Brains
         }
 
         /// <summary>
-        /// Adds the reported ids to the selection of the graphic whose Name equals args.GraphicId.
+        /// The view models change the objects themselves, so updates relayed from other sides are
+        /// not applied here.
+        /// </summary>
+        public bool Update(UpdateEventArgs args)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Adds the reported ids to the selection of the graphic whose Id equals args.GraphicId.
         /// Ids with no matching object, or already selected, are skipped, so duplicates never add
         /// twice. Existing selections are never cleared here, and the result is always true.
         /// </summary>
@@ -50,7 +59,7 @@ namespace GraphicEditor.App.ViewModel.Brains
         {
             if (args.SelectedObjects != null && ApplicationState.ViewModel.SelectedProject != null)
             {
-                GraphicModel graphic = ApplicationState.ViewModel.SelectedProject.GraphicModels.FirstOrDefault(x => x.Name.Equals(args.GraphicId));
+                GraphicModel graphic = ApplicationState.ViewModel.SelectedProject.GraphicModels.FirstOrDefault(x => x.Id == args.GraphicId);
 
                 foreach (long selection in args.SelectedObjects)
                 {

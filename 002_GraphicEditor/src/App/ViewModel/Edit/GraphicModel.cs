@@ -2,7 +2,6 @@ using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using BLSoft;
 using GraphicEditor.App.ViewModel.Brains;
-using GraphicEditor.App.Views.Edit;
 using GraphicEditor.Core;
 using RMUtility;
 using RMUtility.ViewModel;
@@ -903,7 +902,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 		/// <summary>
 		/// Copies the selection plus every descendant of each selected object. The clipboard then
 		/// carries whole subtrees, and Paste can rebuild their parent links. A child that is itself
-		/// selected is listed again through its ancestor's walk.
+		/// selected is listed once, although its ancestor's walk finds it again.
 		/// </summary>
 		public void Copy()
 		{
@@ -913,7 +912,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 				GetAllChildren(o, temp);
 			}
 			string result;
-			if (XmlHelper.SerializeToString(temp.Select(Graphic.CreateObject).ToArray(), out result))
+			if (XmlHelper.SerializeToString(temp.Distinct().Select(Graphic.CreateObject).ToArray(), out result))
 			{
 				Clipboard.SetData(DataFormats.Text, result);
 			}
@@ -980,13 +979,13 @@ namespace GraphicEditor.App.ViewModel.Edit
 					}
 
 					// Goes over a snapshot with ToList, because matching entries are removed
-					// inside the loop. When a waiting child finds its parent here, PasteParent is
-					// given parentModel, not the newly pasted obj.
+					// inside the loop. A waiting child that finds its parent here is linked to
+					// the newly pasted obj.
 					foreach (var keyValuePair in dictionary1.ToList())
 					{
 						if (keyValuePair.Value == oldid)
 						{
-							keyValuePair.Key.PasteParent(parentModel);
+							keyValuePair.Key.PasteParent(obj);
 							dictionary1.Remove(keyValuePair.Key);
 						}
 					}
@@ -1143,8 +1142,8 @@ namespace GraphicEditor.App.ViewModel.Edit
 		}
 
 		/// <summary>
-		/// Creates an object of the given type and fills in the tool's default value. Unlisted
-		/// types do nothing. The new model is not added to BaseObjectModels here.
+		/// Creates an object of the given type, fills in the tool's default value and adds it as a
+		/// selected top-level object, like the Create methods. Unlisted types do nothing.
 		/// </summary>
 		public void AddObject(ObjectType type, string defaultValue)
 		{
@@ -1188,8 +1187,13 @@ namespace GraphicEditor.App.ViewModel.Edit
 						: null);
 			}
 
+			BaseObjectModels.Add(baseObjectModel);
+			ChildModels.Add(baseObjectModel);
+			SelectedObjectModel = baseObjectModel;
+
 			NotifyUpdate(baseObjectModel);
 			RefreshObjectList();
+			RefreshObjectView();
 		}
 
 		#endregion
@@ -1666,9 +1670,8 @@ namespace GraphicEditor.App.ViewModel.Edit
 		}
 
 		/// <summary>
-		/// Sends the engine the properties of a newly added object. Anything that is not text or
-		/// quad is reported as a group, so an embedded object goes out with Type Group and null
-		/// GroupProperties.
+		/// Sends the engine the properties of a newly added object. An embedded object is not
+		/// reported here, because its model sends itself to the core.
 		/// </summary>
 		private static void NotifyUpdate(IBaseObject obj)
 		{
@@ -1699,7 +1702,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 					QuadProperties = quadObject
 				});
 			}
-			else
+			else if (groupObject != null)
 			{
 				ApplicationState.ViewFeedback.RaiseUpdate(new ViewModel.Brains.UpdateEventArgs()
 				{

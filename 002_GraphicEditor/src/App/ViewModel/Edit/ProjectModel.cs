@@ -10,8 +10,9 @@ using BLSoft;
 using RMUtility.Collections;
 using RMUtility.TypeConversion;
 using RMUtility.ViewModel;
+using GraphicEditor.ViewModel.Edit;
 
-namespace GraphicEditor.ViewModel
+namespace GraphicEditor.App.ViewModel.Edit
 {
     public class ProjectModel : ModelBase, IProject
     {
@@ -47,8 +48,8 @@ namespace GraphicEditor.ViewModel
         private string _Name, _Filename;
         private int _Width, _Height, _Zoom;
         private ObservableItemCollection<GraphicModel> _GraphicModels;
-        private ObservableItemCollection<FontModel> _FontModels;
-        private ObservableItemCollection<MaterialModel> _MaterialModels;
+        private FontFolderModel _SelectedFontFolder;
+        private MaterialFolderModel _SelectedMaterialFolder;
         private FontModel _SelectedFontModel;
         private MaterialModel _SelectedMaterialModel;
         private GraphicModel _SelectedGraphicModel;
@@ -76,15 +77,26 @@ namespace GraphicEditor.ViewModel
                 Zoom = project.Zoom;
             }
 
-            MaterialModels = new ObservableItemCollection<MaterialModel>();
-            MaterialModels.AddRange(
-                project.Materials.Select(x => new MaterialModel(this, x)));
-
-            FontModels = new ObservableItemCollection<FontModel>();
-            FontModels.AddRange(
-                project.Fonts.Select(x => new FontModel(this, x)));
-
             GraphicModels = new ObservableItemCollection<GraphicModel>();
+
+            // The folder trees are read from the file's root folders. A file without them gets
+            // new roots that hold its flat material and font lists.
+            RootMaterialFolder = project.RootMaterialFolder != null ? new MaterialFolderModel(this, project.RootMaterialFolder) : new MaterialFolderModel(this, 0, ResourceFolderName);
+            SelectedMaterialFolder = RootMaterialFolder;
+            if (project.RootMaterialFolder == null)
+            {
+                MaterialModels.AddRange(
+                    project.Materials.Select(x => new MaterialModel(this, RootMaterialFolder, x)));
+            }
+
+            RootFontFolder = project.RootFontFolder != null ? new FontFolderModel(this, project.RootFontFolder) : new FontFolderModel(this, 0, FontFolderModel.DefaultName);
+            SelectedFontFolder = RootFontFolder;
+            if (project.RootFontFolder == null)
+            {
+                FontModels.AddRange(
+                    project.Fonts.Select(x => new FontModel(this, RootFontFolder, x)));
+            }
+
             GraphicModels.AddRange(
                 project.Graphics.Select(x => new GraphicModel(this, x)));
 
@@ -95,14 +107,14 @@ namespace GraphicEditor.ViewModel
                 SelectedGraphicModel = GraphicModels.FirstOrDefault(x => x.Id == project.SelectedGraphic) ?? GraphicModels.First();
             }
 
-            if (FontModels.Count > 0)
+            if (Fonts.Any())
             {
-                SelectedFontModel = FontModels.FirstOrDefault(x => x.Id == project.SelectedFont);
+                SelectedFontModel = Fonts.FirstOrDefault(x => x.Id == project.SelectedFont) as FontModel;
             }
 
-            if (MaterialModels.Count > 0)
+            if (Materials.Any())
             {
-                SelectedMaterialModel = MaterialModels.FirstOrDefault(x => x.Id == project.SelectedMaterial);
+                SelectedMaterialModel = Materials.FirstOrDefault(x => x.Id == project.SelectedMaterial) as MaterialModel;
             }
         }
 
@@ -121,9 +133,11 @@ namespace GraphicEditor.ViewModel
             Height = height;
             Zoom = 100;
 
-            MaterialModels = new ObservableItemCollection<MaterialModel>();
-            FontModels = new ObservableItemCollection<FontModel>();
             GraphicModels = new ObservableItemCollection<GraphicModel>();
+            RootMaterialFolder = new MaterialFolderModel(this, 0, ResourceFolderName);
+            SelectedMaterialFolder = RootMaterialFolder;
+            RootFontFolder = new FontFolderModel(this, 0, FontFolderModel.DefaultName);
+            SelectedFontFolder = RootFontFolder;
 
             AddMaterial();
             AddFont();
@@ -178,6 +192,10 @@ namespace GraphicEditor.ViewModel
             // ResourceFolder becomes the relative path "Resources".
             get { return Path.GetDirectoryName(Filename); }
         }
+        /// <summary>
+        /// The folder that holds the project file; material folder paths are relative to it.
+        /// </summary>
+        public string ProjectFolder => Folder;
         public string ResourceFolderName => "Resources";
         public string ResourceFolder
         {
@@ -237,41 +255,115 @@ namespace GraphicEditor.ViewModel
                 DetermineSaveState();
             }
         }
+        /// <summary>
+        /// The fonts of the selected font folder; the folder's own collection marks the project
+        /// dirty when it changes.
+        /// </summary>
         public ObservableItemCollection<FontModel> FontModels
         {
-            get { return _FontModels; }
-            set
-            {
-                if (_FontModels == value) return;
-                if (_FontModels != null)
-                {
-                    _FontModels.ItemPropertyChanged -= DirtyProjectOnPropertyChanged;
-                    _FontModels.CollectionChanged -= DirtyProjectOnCollectionChanged;
-                }
-                _FontModels = value;
-                _FontModels.ItemPropertyChanged += DirtyProjectOnPropertyChanged;
-                _FontModels.CollectionChanged += DirtyProjectOnCollectionChanged;
-
-                DetermineSaveState();
-            }
+            get { return SelectedFontFolder?.Fonts; }
         }
+        /// <summary>
+        /// The materials of the selected material folder.
+        /// </summary>
         public ObservableItemCollection<MaterialModel> MaterialModels
         {
-            get { return _MaterialModels; }
+            get { return SelectedMaterialFolder?.Materials; }
+        }
+
+        #endregion
+        #region Folders
+
+        /// <summary>
+        /// The root of the font folder tree, read from and written to the project file.
+        /// </summary>
+        public FontFolderModel RootFontFolder { get; private set; }
+
+        /// <summary>
+        /// The root of the material folder tree; its name is the resource folder's name.
+        /// </summary>
+        public MaterialFolderModel RootMaterialFolder { get; private set; }
+
+        IFontFolder IProject.RootFontFolder => RootFontFolder;
+
+        IMaterialFolder IProject.RootMaterialFolder => RootMaterialFolder;
+
+        /// <summary>
+        /// The font folder whose items the font list shows.
+        /// </summary>
+        public FontFolderModel SelectedFontFolder
+        {
+            get { return _SelectedFontFolder; }
             set
             {
-                if (_MaterialModels == value) return;
-                if (_MaterialModels != null)
-                {
-                    _MaterialModels.ItemPropertyChanged -= DirtyProjectOnPropertyChanged;
-                    _MaterialModels.CollectionChanged -= DirtyProjectOnCollectionChanged;
-                }
-                _MaterialModels = value;
-                _MaterialModels.ItemPropertyChanged += DirtyProjectOnPropertyChanged;
-                _MaterialModels.CollectionChanged += DirtyProjectOnCollectionChanged;
-
-                DetermineSaveState();
+                if (_SelectedFontFolder == value) return;
+                _SelectedFontFolder = value;
+                NotifyPropertyChanged("SelectedFontFolder");
+                NotifyPropertyChanged("FontModels");
             }
+        }
+
+        /// <summary>
+        /// The material folder whose items the material list shows.
+        /// </summary>
+        public MaterialFolderModel SelectedMaterialFolder
+        {
+            get { return _SelectedMaterialFolder; }
+            set
+            {
+                if (_SelectedMaterialFolder == value) return;
+                _SelectedMaterialFolder = value;
+                NotifyPropertyChanged("SelectedMaterialFolder");
+                NotifyPropertyChanged("MaterialModels");
+            }
+        }
+
+        /// <summary>
+        /// Steps up to the parent of the selected font folder; at the root nothing changes.
+        /// </summary>
+        public void BackFontFolder()
+        {
+            if (SelectedFontFolder?.Parent != null)
+            {
+                SelectedFontFolder = SelectedFontFolder.Parent;
+            }
+        }
+
+        public void BackMaterialFolder()
+        {
+            if (SelectedMaterialFolder?.Parent != null)
+            {
+                SelectedMaterialFolder = SelectedMaterialFolder.Parent;
+            }
+        }
+
+        /// <summary>
+        /// Every font of the folder tree, depth-first.
+        /// </summary>
+        public IEnumerable<IFont> AllFonts
+        {
+            get { return RootFontFolder?.AllFonts ?? Enumerable.Empty<IFont>(); }
+        }
+
+        public IEnumerable<IMaterial> AllMaterials
+        {
+            get { return RootMaterialFolder?.AllMaterials ?? Enumerable.Empty<IMaterial>(); }
+        }
+
+        /// <summary>
+        /// Called when a font or font folder is added, removed or renamed, so lists of the
+        /// project's fonts are read again.
+        /// </summary>
+        public void FontsUpdated()
+        {
+            NotifyPropertyChanged("AllFonts");
+            NotifyPropertyChanged("FontModels");
+        }
+
+        public void MaterialsUpdated()
+        {
+            NotifyPropertyChanged("AllMaterials");
+            NotifyPropertyChanged("MaterialModels");
         }
 
         #endregion
@@ -283,11 +375,11 @@ namespace GraphicEditor.ViewModel
         }
         public IEnumerable<IFont> Fonts
         {
-            get { return FontModels; }
+            get { return AllFonts; }
         }
         public IEnumerable<IMaterial> Materials
         {
-            get { return MaterialModels; }
+            get { return AllMaterials; }
         }
 
         public List<string> FontNames
@@ -429,7 +521,7 @@ namespace GraphicEditor.ViewModel
 
         public IFont AddFont()
         {
-            var fontModel = new FontModel(this);
+            var fontModel = new FontModel(this, SelectedFontFolder);
             FontModels.Add(fontModel);
             SelectedFontModel = fontModel;
             return fontModel;
@@ -469,7 +561,7 @@ namespace GraphicEditor.ViewModel
 
         public IMaterial AddMaterial()
         {
-            var matModel = new MaterialModel(this);
+            var matModel = new MaterialModel(this, SelectedMaterialFolder);
             MaterialModels.Add(matModel);
             SelectedMaterialModel = matModel;
             return matModel;

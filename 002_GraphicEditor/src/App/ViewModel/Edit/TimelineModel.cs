@@ -35,9 +35,9 @@ namespace GraphicEditor.App.ViewModel.Edit
             _Name = name;
             _Duration = duration;
             _TimeScale = timescale;
-            // The field is assigned directly, not through the AnimationModels setter, so the
-            // ItemPropertyChanged and CollectionChanged handlers are never attached here.
-            _AnimationModels = new ObservableItemCollection<AnimationModel>();
+            // Assigned through the setter, which attaches the ItemPropertyChanged and
+            // CollectionChanged handlers, so animation edits reach the graphic and the project.
+            AnimationModels = new ObservableItemCollection<AnimationModel>();
         }
 
         /// <summary>

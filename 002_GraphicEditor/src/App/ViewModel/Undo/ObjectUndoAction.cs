@@ -2,7 +2,7 @@ using Sybefen.GraphicSDK;
 using RMUtility.ViewModel;
 using System;
 
-namespace GraphicEditor.ViewModel.Undo
+namespace GraphicEditor.App.ViewModel.Undo
 {
     /// <summary>
     /// Undo entry for a change to a single object, identified by its object, graphic and project
@@ -43,7 +43,7 @@ namespace GraphicEditor.ViewModel.Undo
         public string ProjectName { get; private set; }
         public long GraphicId { get; private set; }
         public long ObjectId { get; private set; }
-        public object Context { get; private set; }
+        public dynamic Context { get; private set; }
         #endregion
     }
 }
