@@ -1,11 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Dynamic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using GraphicEditor.App.ViewModel;
 using GraphicEditor.Core;
 using Nancy.Hosting.Self;
 using Newtonsoft.Json.Linq;
@@ -15,7 +17,8 @@ using Xunit;
 public class WebBridgeCollection { }
 
 /// <summary>
-/// The web bridge (CoreAccess, MasterModule) served by the Nancy stand-in on a free localhost port.
+/// The web bridge (CoreAccess, MasterModule) served by the Nancy stand-in on a free localhost port,
+/// with the program's Bootstrapper. Its Windows paths resolve under Mono with MONO_IOMAP=all.
 /// </summary>
 [Collection("WebBridge")]
 public class WebBridgeTests
@@ -29,6 +32,7 @@ public class WebBridgeTests
 		var url = String.Format("http://localhost:{0}/", ((IPEndPoint)finder.LocalEndpoint).Port);
 		finder.Stop();
 		GC.KeepAlive(typeof(MasterModule));
+		GC.KeepAlive(typeof(GraphicEditor.App.Bootstrapper));
 		new NancyHost(new Uri(url)).Start();
 		return url;
 	}
@@ -114,5 +118,26 @@ public class WebBridgeTests
 		Assert.Contains("var root = \"" + BaseUrl.TrimEnd('/') + "/\";", page);
 		Assert.Matches(new Regex("<title>[^<@]+</title>"), page);
 		Assert.DoesNotContain("@Model", page);
+	}
+
+	[Fact]
+	public void Project_ServesFileFromProjectFolderOnlyInsideIt()
+	{
+		var folder = Path.Combine(Path.GetTempPath(), "WebBridgeTests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(folder, "Show", "img"));
+		File.WriteAllText(Path.Combine(folder, "Show", "img", "a.png"), "inside");
+		File.WriteAllText(Path.Combine(folder, "secret.txt"), "outside");
+		try
+		{
+			ApplicationState.ProjectFolder = Path.Combine(folder, "Show");
+
+			Assert.Equal("inside", Get("project/img/a.png"));
+			var refused = Assert.Throws<WebException>(() => Get("project/..%5Csecret.txt"));
+			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)refused.Response).StatusCode);
+		}
+		finally
+		{
+			Directory.Delete(folder, true);
+		}
 	}
 }
