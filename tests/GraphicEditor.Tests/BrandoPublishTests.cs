@@ -156,7 +156,7 @@ public class BrandoPublishTests
 		return connection;
 	}
 
-	private class TestProject : IProject
+	internal class TestProject : IProject
 	{
 		public TestProject(string name, params TestGraphic[] graphics)
 		{
@@ -181,7 +181,7 @@ public class BrandoPublishTests
 		public IMaterial SelectedMaterial => null;
 	}
 
-	private class TestGraphic : IGraphic
+	internal class TestGraphic : IGraphic
 	{
 		public TestGraphic(string name, params TestObject[] objects)
 		{
@@ -192,7 +192,7 @@ public class BrandoPublishTests
 		public string Name { get; }
 		public IEnumerable<IBaseObject> Objects { get; }
 		public IProject Project => null;
-		public long Id => 0;
+		public long Id { get; set; }
 		public long NextObjectId { get; set; }
 		public int X => 0;
 		public int Y => 0;
@@ -211,7 +211,7 @@ public class BrandoPublishTests
 		public IEnumerable<ITimeline> Timelines => Enumerable.Empty<ITimeline>();
 	}
 
-	private class TestObject : IBaseObject
+	internal class TestObject : IBaseObject
 	{
 		public TestObject(string name, ObjectType type)
 		{
@@ -223,7 +223,7 @@ public class BrandoPublishTests
 		public ObjectType Type { get; }
 		public IGraphic Graphic => null;
 		public IBaseObject Parent => null;
-		public long Id => 0;
+		public long Id { get; set; }
 		public bool Visible => true;
 		public bool Locked => false;
 		public double Alpha => 1;

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using BLSoft;
 using Sybefen.GraphicSDK;
 using Sybefen.GraphicSDK.Serialization;
 using Xunit;
+using static BrandoPublishTests;
 
 /// <summary>
-/// Project files read through GraphicManager.LoadProject.
+/// Project files read and written through GraphicManager, and its default ids and names.
 /// </summary>
 public class ProjectFileTests : IDisposable
 {
@@ -149,5 +151,50 @@ public class ProjectFileTests : IDisposable
 		Assert.Null(GraphicManager.LoadProject(Path.Combine(Folder, "Missing.xml")));
 		Assert.Null(GraphicManager.LoadProject(WriteFile("Notes.xml", "not a project")));
 		Assert.Null(GraphicManager.LoadProject(WriteFile("Settings.xml", "<?xml version=\"1.0\"?><Settings><Port>51000</Port></Settings>")));
+	}
+
+	/// <summary>
+	/// The editor's DetermineSaveState compares the saved file with the same serialization, token by
+	/// token between spaces, and ignores a change of nextObjectId alone.
+	/// </summary>
+	[Fact]
+	public void SaveProject_WritesWhatTheEditorComparesInFoldersItCreates()
+	{
+		var project = new TestProject("Show", new TestGraphic("Lower Third", new TestObject("Title1", ObjectType.Text))) { NextObjectId = 1010 };
+		var filename = Path.Combine(Folder, "Show", "Show.xml");
+
+		Assert.True(GraphicManager.SaveProject(project, filename));
+		var before = File.ReadAllText(filename);
+		Assert.Equal(Serialize(project), before);
+
+		project.NextObjectId = 1011;
+		var changed = before.Split(' ').Zip(Serialize(project).Split(' '), (x, y) => x == y ? null : y).Where(x => x != null);
+		Assert.Equal(new[] { "nextObjectId=\"1011\"" }, changed);
+		Assert.Equal("Title1", GraphicManager.LoadProject(filename).Graphics.Single().Objects.Single().Name);
+	}
+
+	private static string Serialize(IProject project)
+	{
+		using (var stream = new MemoryStream())
+		{
+			XmlHelper.SerializeToStream(new Project(project), stream, true);
+			stream.Position = 0;
+			return new StreamReader(stream).ReadToEnd();
+		}
+	}
+
+	[Fact]
+	public void DefaultIdsAndNames_SkipWhatTheirArgumentHolds()
+	{
+		var graphic = new TestGraphic("Graphic1",
+			new TestObject("Text1", ObjectType.Text) { Id = 1000 },
+			new TestObject("Text2", ObjectType.Text) { Id = 1001 }) { Id = 1001, NextObjectId = 1000 };
+		var project = new TestProject("Show", graphic, new TestGraphic("Graphic3")) { NextObjectId = 1001 };
+
+		Assert.Equal(1002, GraphicManager.GetDefaultObjectId(project));
+		Assert.Equal(1003, project.NextObjectId);
+		Assert.Equal(1002, GraphicManager.GetDefaultObjectId(graphic));
+		Assert.Equal("Graphic2", GraphicManager.GetDefaultGraphicName(project));
+		Assert.Equal("Text3", GraphicManager.GetDefaultTextName(graphic));
 	}
 }

@@ -132,7 +132,7 @@ public class WebBridgeTests
 			ApplicationState.ProjectFolder = Path.Combine(folder, "Show");
 
 			Assert.Equal("inside", Get("project/img/a.png"));
-			var refused = Assert.Throws<WebException>(() => Get("project/..%5Csecret.txt"));
+			var refused = Assert.Throws<WebException>(() => Get("project/" + Path.Combine(folder, "secret.txt")));
 			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)refused.Response).StatusCode);
 		}
 		finally
