@@ -91,6 +91,13 @@ namespace GraphicEditor.View
             }
         }
         #endregion
+        /// <summary>
+        /// Adds a font to the folder shown and selects it.
+        /// </summary>
+        private void NewFont_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.ViewModel.SelectedProject?.AddFont();
+        }
         private void RadListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (sender is RadListBox lb)

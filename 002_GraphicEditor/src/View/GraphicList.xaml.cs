@@ -22,5 +22,13 @@ namespace GraphicEditor.View
             if (!DesignerProperties.GetIsInDesignMode(this))
                 this.Background = Brushes.Transparent;
         }       
+
+        /// <summary>
+        /// Adds a graphic of the project's canvas size and selects it.
+        /// </summary>
+        private void NewGraphic_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.ViewModel.SelectedProject?.AddGraphic();
+        }
     }
 }

@@ -72,6 +72,14 @@ namespace GraphicEditor.View
             ApplicationState.ViewModel.SelectedProject?.BackMaterialFolder();
         }
 
+        /// <summary>
+        /// Adds a material to the folder shown and selects it.
+        /// </summary>
+        private void NewMaterial_Click(object sender, RoutedEventArgs e)
+        {
+            ApplicationState.ViewModel.SelectedProject?.AddMaterial();
+        }
+
         private void RadListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             var listBox = sender as RadListBox;
