@@ -35,6 +35,9 @@ namespace CefSharp.Wpf
             };
             Content = _page;
             Focusable = true;
+            // Like the browser, a click anywhere on the page gives it the keyboard (F5, + and -).
+            Background = System.Windows.Media.Brushes.Transparent;
+            MouseDown += (s, e) => Focus();
             ZoomInCommand = new BrowserCommand(() => ZoomLevel += ZoomStep);
             ZoomOutCommand = new BrowserCommand(() => ZoomLevel -= ZoomStep);
             ReloadCommand = new BrowserCommand(Load);
