@@ -61,6 +61,8 @@ namespace GraphicEditor.App
 					}
 				})
 				{ IsBackground = true }.Start();
+
+				new MainWindow().Show();
 			}
 			else
 			{

@@ -124,10 +124,10 @@ namespace GraphicEditor.App.View
                     {
                         if (i >= _editorSettingsModel.AutoSaveMinutes * 60)
                         {
-                            // The command runs from this worker thread with the "Save" argument.
+                            // The command runs on the window's dispatcher with the "Save" argument.
                             // It therefore takes the plain-save path unless the file is missing,
                             // the name is empty or the path is relative.
-                            ViewModel.SaveProjectCommand.Execute("Save");
+                            Dispatcher.Invoke(() => ViewModel.SaveProjectCommand.Execute("Save"));
                             i = 0;
                         }
                         else
@@ -423,9 +423,9 @@ namespace GraphicEditor.App.View
 
         #endregion
 
-        private void DoSaveAs(string filename)
+        private bool DoSaveAs(string filename)
         {
-            if (filename == null) return;
+            if (filename == null) return false;
 
             SaveFileDialog sfd = new SaveFileDialog
             {                
@@ -435,7 +435,7 @@ namespace GraphicEditor.App.View
             };
 
             if (sfd.ShowDialog() != true)
-                return;
+                return false;
 
             // Change default project file name from "Default.xml" to "<FoldeName>.xml" which more 
             // closely matches XPression's one folder per project paradigm.
@@ -448,7 +448,8 @@ namespace GraphicEditor.App.View
 
             // The XML is written to the new path before Filename changes. The project model still
             // holds the old path at this point.
-            ApplicationState.SaveProject(ViewModel.SelectedProject, xmlFilename);
+            if (!ApplicationState.SaveProject(ViewModel.SelectedProject, xmlFilename))
+                return false;
 
             // We may have used the existing folder for our save file, so we keep the original
             // resource folder path around to copy over.
@@ -468,6 +469,7 @@ namespace GraphicEditor.App.View
 
             string jsonFilename = Path.Combine(sfd.FileName, $"{projectNoExt}.json");
             ViewModel.ExportProject(ViewModel.SelectedProject, jsonFilename);
+            return true;
         }
 
         /// <summary>
@@ -561,13 +563,15 @@ namespace GraphicEditor.App.View
                     if (!File.Exists(selected.Filename) || String.Equals(how, "SaveAs") ||
                         String.IsNullOrEmpty(selected.Filename) || !Path.IsPathRooted(selected.Filename))
                     {
-                        DoSaveAs(selected.Name);
+                        if (!DoSaveAs(selected.Name))
+                            return;
                     }
-                    else
+                    else if (!Sybefen.GraphicSDK.GraphicManager.SaveProject(selected, selected.Filename))
                     {
-                        Sybefen.GraphicSDK.GraphicManager.SaveProject(selected, selected.Filename);
+                        return;
                     }
 
+                    // Only a project that was written is marked saved.
                     selected.Saved = true;
                 }, false);
 
@@ -1076,6 +1080,11 @@ namespace GraphicEditor.App.View
                     // else dialog can be reopened only if PropChanged event was fired!
                     ViewModel.SelectedProject.Width = w;
                     ViewModel.SelectedProject.Height = h;
+                }
+                else
+                {
+                    // The preview reads the canvas size from /current, so it is reloaded.
+                    ViewModel.Refresh(null, true);
                 }
                 Activate();
             };

@@ -151,6 +151,8 @@ namespace GraphicEditor.App.ViewModel
             if (result == MessageBoxResult.Yes)
             {
                 SaveProjectCommand?.Execute("Save");
+                // A cancelled or failed save stops the action that asked.
+                return SelectedProject.Saved;
             }
             return true;
         }
