@@ -431,6 +431,24 @@ namespace GraphicEditor.Core
             return true;
         }
 
+        public static bool Play(long graphicId, long timelineId, int frame)
+        {
+            ErrorLog.Log(ErrorLogType.Debug, string.Format("Play graphicId={0}, timelineId={1}, frame={2}", graphicId, timelineId, frame));
+
+            MasterModule.AddCommand(new { id = commandId++, method = "play", graphicId, data = new { id = timelineId, frame } });
+
+            return true;
+        }
+
+        public static bool Stop(long graphicId, long timelineId)
+        {
+            ErrorLog.Log(ErrorLogType.Debug, string.Format("Stop graphicId={0}, timelineId={1}", graphicId, timelineId));
+
+            MasterModule.AddCommand(new { id = commandId++, method = "stop", graphicId, data = new { id = timelineId } });
+
+            return true;
+        }
+
         /// <summary>
         /// Reload and Dump send no graphicId and no data, only the command id and method.
         /// </summary>

@@ -62,6 +62,21 @@ public class WebBridgeTests
 	}
 
 	[Fact]
+	public void PlayAndStop_ReachThePreviewWithGraphicTimelineAndFrame()
+	{
+		long since = CoreAccess.GetLastCommandId();
+		CoreAccess.Play(3, 9, 25);
+		CoreAccess.Stop(3, 9);
+
+		var commands = JArray.Parse(Get("monitor?since=" + since + "&timeout=1000"));
+		Assert.Equal(new[] { "play", "stop" }, new[] { (string)commands[0]["method"], (string)commands[1]["method"] });
+		Assert.Equal(3, (long)commands[0]["graphicId"]);
+		Assert.Equal(9, (long)commands[0]["data"]["id"]);
+		Assert.Equal(25, (int)commands[0]["data"]["frame"]);
+		Assert.Equal(9, (long)commands[1]["data"]["id"]);
+	}
+
+	[Fact]
 	public void Monitor_WithNothingQueued_AnswersEmptyAfterTimeout()
 	{
 		var watch = Stopwatch.StartNew();

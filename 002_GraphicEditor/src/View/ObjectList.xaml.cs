@@ -149,9 +149,18 @@ namespace GraphicEditor.View
 
         }
 
+        /// <summary>
+        /// A Tool dragged from the toolbox is added to the selected graphic, as a double-click on
+        /// the toolbox adds it.
+        /// </summary>
         private void treeListView_Drop(object sender, DragEventArgs e)
         {
-
+            var graphic = ApplicationState.ViewModel.SelectedProject?.SelectedGraphicModel;
+            if (Telerik.Windows.DragDrop.DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") is Tool tool &&
+                graphic != null && !graphic.Locked)
+            {
+                graphic.AddObject(tool);
+            }
         }
 
         private void gridView_Copying(object sender, GridViewClipboardEventArgs e)

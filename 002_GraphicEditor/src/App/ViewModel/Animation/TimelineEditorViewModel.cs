@@ -182,7 +182,7 @@ namespace GraphicEditor.App.ViewModel.Animation
                     // filter.
                     chan.PropertyChanged += (s, e) =>
                     {
-                        FilteredChannels.View.Refresh();
+                        FilteredChannels.View?.Refresh();
                     };
                 }
             }

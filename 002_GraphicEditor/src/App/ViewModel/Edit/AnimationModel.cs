@@ -6,6 +6,7 @@ namespace GraphicEditor.App.ViewModel.Edit
     using RMUtility.ViewModel;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.ComponentModel;
     using System.Linq;
 
     /// <summary>
@@ -110,12 +111,21 @@ namespace GraphicEditor.App.ViewModel.Edit
         /// <summary>
         /// The animated object models.
         /// </summary>
-        public ObservableItemCollection<AnimatedObjectModel> AnimatedObjectModels { get { return _AnimatedObjectModels; } private set { if (_AnimatedObjectModels == value) return; if (_AnimatedObjectModels != null) _AnimatedObjectModels.CollectionChanged -= AnimatedObjectModelsOnCollectionChanged; _AnimatedObjectModels = value; _AnimatedObjectModels.CollectionChanged += AnimatedObjectModelsOnCollectionChanged; NotifyPropertyChanged(nameof(AnimatedObjectModels)); } }
+        public ObservableItemCollection<AnimatedObjectModel> AnimatedObjectModels { get { return _AnimatedObjectModels; } private set { if (_AnimatedObjectModels == value) return; if (_AnimatedObjectModels != null) { _AnimatedObjectModels.ItemPropertyChanged -= AnimatedObjectModelOnPropertyChanged; _AnimatedObjectModels.CollectionChanged -= AnimatedObjectModelsOnCollectionChanged; } _AnimatedObjectModels = value; _AnimatedObjectModels.ItemPropertyChanged += AnimatedObjectModelOnPropertyChanged; _AnimatedObjectModels.CollectionChanged += AnimatedObjectModelsOnCollectionChanged; NotifyPropertyChanged(nameof(AnimatedObjectModels)); } }
 
         /// <summary>
         /// The channels of the animated object models.
         /// </summary>
         public ObservableCollection<AnimatedChannelModel> AnimatedChannelModels { get; set; }
+
+        /// <summary>
+        /// Reports an animated object's change, with its channel and keyframe edits, as
+        /// "&lt;sender&gt;.&lt;property&gt;", so they reach the timeline, the graphic and the project.
+        /// </summary>
+        private void AnimatedObjectModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            NotifyPropertyChanged($"{sender}.{e.PropertyName}");
+        }
 
         /// <summary>
         /// Keeps AnimatedChannelModels equal to the channels of all animated objects as objects are

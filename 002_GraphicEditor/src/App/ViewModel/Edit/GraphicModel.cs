@@ -526,7 +526,11 @@ namespace GraphicEditor.App.ViewModel.Edit
 		public bool IsPlaying
 		{
 			get { return _IsPlaying; }
-			set { _IsPlaying = false; }
+			set
+			{
+				_IsPlaying = value;
+				NotifyPropertyChanged("IsPlaying");
+			}
 		}
 
 		#endregion
@@ -1211,6 +1215,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 			ChildModels.Add(groupModel);
 			SelectedObjectModel = groupModel;
 
+			NotifyUpdate(groupModel);
 			RefreshObjectList();
 			RefreshObjectView();
 
@@ -1530,8 +1535,24 @@ namespace GraphicEditor.App.ViewModel.Edit
 			ObjectList.Source = BaseObjectModels;
 		}
 
+		/// <summary>
+		/// "Play" starts the selected timeline in the preview at CurrentFrame; "Stop" stops it.
+		/// </summary>
 		private void ProcessPlaybackCommand(object x)
 		{
+			long timelineId = SelectedTimelineModel?.Id ?? 0;
+			switch (x as string)
+			{
+				case "Play":
+					CoreAccess.Play(Id, timelineId, CurrentFrame);
+					IsPlaying = true;
+					break;
+
+				case "Stop":
+					CoreAccess.Stop(Id, timelineId);
+					IsPlaying = false;
+					break;
+			}
 		}
 
 		/// <summary>

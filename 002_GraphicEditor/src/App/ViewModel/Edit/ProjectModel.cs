@@ -542,6 +542,8 @@ namespace GraphicEditor.App.ViewModel.Edit
             {
                 SelectedGraphicModel = GraphicModels.FirstOrDefault();
             }
+            // The core has no command to remove a graphic, so the preview is reloaded.
+            ApplicationState.ViewModel.Refresh(null, true);
         }
 
         public void RemoveFont(IFont fontModel)

@@ -196,6 +196,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             // Forwarded as "<animation>.<property>", so listeners can tell a child change apart
             // from a timeline property.
             NotifyPropertyChanged($"{sender}.{e.PropertyName}");
+            GraphicEditor.Core.CoreAccess.UpdateTimeline(this);
         }
 
         /// <summary>
@@ -206,6 +207,7 @@ namespace GraphicEditor.App.ViewModel.Edit
         private void AnimationModelsOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             NotifyPropertyChanged($"{sender}.{e.Action}");
+            GraphicEditor.Core.CoreAccess.UpdateTimeline(this);
         }
         #endregion // Methods
 
