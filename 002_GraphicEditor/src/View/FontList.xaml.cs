@@ -98,6 +98,19 @@ namespace GraphicEditor.View
         {
             ApplicationState.ViewModel.SelectedProject?.AddFont();
         }
+        /// <summary>
+        /// Adds a new empty folder to the folder shown and selects it.
+        /// </summary>
+        private void NewFolder_Click(object sender, RoutedEventArgs e)
+        {
+            var parent = ApplicationState.ViewModel.SelectedProject?.SelectedFontFolder;
+            if (parent != null)
+            {
+                var folder = new FontFolderModel(parent.Project, parent);
+                parent.Folders.Add(folder);
+                parent.SelectedItem = folder;
+            }
+        }
         private void RadListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (sender is RadListBox lb)

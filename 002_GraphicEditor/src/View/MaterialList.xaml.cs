@@ -80,6 +80,23 @@ namespace GraphicEditor.View
             ApplicationState.ViewModel.SelectedProject?.AddMaterial();
         }
 
+        /// <summary>
+        /// Adds a new empty folder to the folder shown and selects it. Its folder on disk is made
+        /// under the project folder at its Path, where the material files are looked for.
+        /// </summary>
+        private void NewFolder_Click(object sender, RoutedEventArgs e)
+        {
+            var parent = ApplicationState.ViewModel.SelectedProject?.SelectedMaterialFolder;
+            if (parent == null)
+            {
+                return;
+            }
+            var folder = new MaterialFolderModel(parent.Project, parent);
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(parent.Project.ProjectFolder, folder.Path));
+            parent.Folders.Add(folder);
+            parent.SelectedItem = folder;
+        }
+
         private void RadListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             var listBox = sender as RadListBox;

@@ -947,11 +947,16 @@ namespace GraphicEditor.App.View
                     // leaves the name unchanged. If the target folder already exists, the old
                     // folder is deleted only when empty, and the model is renamed either way
                     // without moving any files. If the old folder is missing, the model is still
-                    // renamed after the warning.
+                    // renamed after the warning. When both paths name the same folder (no change,
+                    // or letter case only), only the name is set.
                     string oldFolderPath = Path.Combine(materialFolder.Project.ProjectFolder, materialFolder.Path);
                     string newFolderPath = Path.Combine(materialFolder.Project.ProjectFolder, materialFolder.NewPath);
 
-                    if (Directory.Exists(oldFolderPath))
+                    if (string.Equals(oldFolderPath, newFolderPath, StringComparison.OrdinalIgnoreCase))
+                    {
+                        materialFolder.Name = materialFolder.NewName;
+                    }
+                    else if (Directory.Exists(oldFolderPath))
                     {
                         if (!Directory.Exists(newFolderPath))
                         {

@@ -131,8 +131,8 @@ namespace GraphicEditor.App.ViewModel.Edit
         /// <param name="copy"></param>
         public void Copy(FontModel copy)
         {
-            // Fields are written directly, so no PropertyChanged is raised for them; only face,
-            // edge and shadow setters notify, followed by one UpdateFont at the end.
+            // Fields are written directly; face, edge and shadow setters notify, and one change for
+            // all properties follows before the UpdateFont at the end.
             _Name = copy.Name;
             _FontFamily = copy.FontFamily;
             _Kerning = copy.Kerning;
@@ -157,6 +157,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 
             Folder = copy.Folder;
 
+            NotifyPropertyChanged(string.Empty);
             CoreAccess.UpdateFont(this);
         }
 

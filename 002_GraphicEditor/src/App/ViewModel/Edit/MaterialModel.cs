@@ -44,6 +44,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 			DeleteCommand = new DelegateCommand(x =>
 			{
 				Project.MaterialModels.Remove(this);
+				CoreAccess.RemoveMaterial(Id);
 			});
 
 			// The copy gets a fresh default id and a "(Copy)" name and becomes the selected item

@@ -554,6 +554,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             }
 
             FontModels.Remove(fontModel as FontModel);
+            GraphicEditor.Core.CoreAccess.RemoveFont(fontModel.Id);
 
             if (SelectedFontModel == fontModel)
             {
