@@ -24,15 +24,22 @@ namespace GraphicEditor.App.ViewModel
         {
             try
             {
-                // Every step sits in one try block, so a failure is only logged, and every
-                // property set after the failing step stays null for the rest of the run.
+                // A failure is only logged. The products run plug-in code, so they sit in a try
+                // block of their own, and a failing product leaves the fonts and handlers set.
                 Brain = new Brains.Brain();
                 WebFeedback = new Brains.WebFeedback();
 
-                AvailableProducts = ProductManager.LoadProducts(null);
-                // A product whose name starts with "Chameleon" is preferred; otherwise the first
-                // loaded product is used, and ScorebugManager stays null only when none is loaded.
-                ScorebugManager = AvailableProducts.FirstOrDefault(x => x.ProductName.StartsWith("Chameleon")) ?? AvailableProducts.FirstOrDefault();
+                try
+                {
+                    AvailableProducts = ProductManager.LoadProducts(null);
+                    // A product whose name starts with "Chameleon" is preferred; otherwise the first
+                    // loaded product is used, and ScorebugManager stays null only when none is loaded.
+                    ScorebugManager = AvailableProducts.FirstOrDefault(x => x.ProductName.StartsWith("Chameleon")) ?? AvailableProducts.FirstOrDefault();
+                }
+                catch (Exception ex)
+                {
+                    ErrorLog.Log("ApplicationState", ex);
+                }
 
                 LoadFonts();
                 GraphicEditor.Core.MasterModule.GetCurrentProject = delegate()
@@ -67,9 +74,8 @@ namespace GraphicEditor.App.ViewModel
 
                     if (graphicId >= 0)
                     {
-                        // This assumes a project is selected; with none, SelectedProject is null
-                        // and the lookup throws.
-                        var graphic = ViewModel.SelectedProject.GraphicModels.FirstOrDefault(x => x.Id == graphicId);
+                        // With no project selected there is no graphic, and the command is ignored.
+                        var graphic = ViewModel.SelectedProject?.GraphicModels.FirstOrDefault(x => x.Id == graphicId);
 
                         if (graphic != null)
                         {

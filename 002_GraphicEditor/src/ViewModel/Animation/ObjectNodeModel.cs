@@ -13,12 +13,12 @@ namespace GraphicEditor.ViewModel.Animation
         public ObjectNodeModel(BaseObjectModel obj, AnimationModel ani = null)
         {
             // Reuses the object's entry in the animation or creates and registers one, so each
-            // object has one entry per animation.
-            AnimatedObject = ani.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
+            // object has one entry per animation. Without an animation the entry is only created.
+            AnimatedObject = ani?.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
             if (AnimatedObject == null)
             {
                 AnimatedObject = new AnimatedObjectModel(obj);
-                ani.AnimatedObjectModels.Add(AnimatedObject);
+                ani?.AnimatedObjectModels.Add(AnimatedObject);
             }
         }
 

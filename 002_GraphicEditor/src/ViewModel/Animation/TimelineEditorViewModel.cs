@@ -213,13 +213,22 @@ namespace GraphicEditor.ViewModel.Animation
                 }
 
                 // Toggling a channel's IsEnabled has to re-run the channel filter, so each
-                // channel's change notification refreshes the view.
+                // channel's change notification refreshes the view. The handler is removed first,
+                // so selecting the animation again does not add it twice.
                 foreach (var ac in animation.AnimatedChannelModels)
-                    ac.PropertyChanged += (s, e) => FilteredChannels.View.Refresh();
+                {
+                    ac.PropertyChanged -= ChannelPropertyChanged;
+                    ac.PropertyChanged += ChannelPropertyChanged;
+                }
             }
 
             RefreshFilteredObjects();
             RefreshFilteredChannels();
+        }
+
+        private void ChannelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            FilteredChannels.View?.Refresh();
         }
 
         #region Commands
@@ -253,6 +262,9 @@ namespace GraphicEditor.ViewModel.Animation
         private void DoRemoveAnimation(AnimationModel animation)
         {
             SelectedTimeline?.AnimationModels.Remove(animation);
+            // A removed selected animation gives way to the timeline's first one, or none.
+            if (animation == SelectedAnimation)
+                UpdateCurrent(SelectedTimeline);
         }
 
         private void DoAddKeyFrame()

@@ -179,16 +179,20 @@ namespace GraphicEditor.App.ViewModel.Animation
                 foreach (AnimatedChannelModel chan in animation.AnimatedChannelModels)
                 {
                     // Any channel property change, such as toggling IsEnabled, re-runs the channel
-                    // filter.
-                    chan.PropertyChanged += (s, e) =>
-                    {
-                        FilteredChannels.View?.Refresh();
-                    };
+                    // filter. The handler is removed first, so selecting the animation again does
+                    // not add it twice.
+                    chan.PropertyChanged -= ChannelPropertyChanged;
+                    chan.PropertyChanged += ChannelPropertyChanged;
                 }
             }
             // Also runs for a null animation, clearing both views.
             RefreshFilteredObjects();
             RefreshFilteredChannels();
+        }
+
+        private void ChannelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            FilteredChannels.View?.Refresh();
         }
 
         public ICommand AddAnimationCommand { get; set; }
@@ -225,6 +229,11 @@ namespace GraphicEditor.App.ViewModel.Animation
             }
 
             timeline.AnimationModels.Remove(animation);
+            // A removed selected animation gives way to the timeline's first one, or none.
+            if (animation == SelectedAnimation)
+            {
+                UpdateCurrent(timeline);
+            }
         }
 
         private void DoAddKeyFrame()

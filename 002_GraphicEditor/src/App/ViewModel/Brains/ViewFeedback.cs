@@ -52,7 +52,7 @@ namespace GraphicEditor.App.ViewModel.Brains
 
         /// <summary>
         /// Adds the reported ids to the selection of the graphic whose Id equals args.GraphicId.
-        /// Ids with no matching object, or already selected, are skipped, so duplicates never add
+        /// An unknown graphic, ids with no matching object, or already selected, are skipped, so duplicates never add
         /// twice. Existing selections are never cleared here, and the result is always true.
         /// </summary>
         public bool Select(SelectEventArgs args)
@@ -60,6 +60,7 @@ namespace GraphicEditor.App.ViewModel.Brains
             if (args.SelectedObjects != null && ApplicationState.ViewModel.SelectedProject != null)
             {
                 GraphicModel graphic = ApplicationState.ViewModel.SelectedProject.GraphicModels.FirstOrDefault(x => x.Id == args.GraphicId);
+                if (graphic == null) return true;
 
                 foreach (long selection in args.SelectedObjects)
                 {

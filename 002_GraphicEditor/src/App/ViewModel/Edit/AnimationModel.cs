@@ -72,9 +72,9 @@ namespace GraphicEditor.App.ViewModel.Edit
             
             foreach (AnimatedObjectModel animatedObject in source.AnimatedObjectModels)
             {
-                // With no duplicate map, baseObject is null and the clone gets no base object.
+                // With no duplicate map, the clone keeps the source's base object.
                 // With a map that lacks the source's base object, the indexer fails.
-                var baseObject = timeline.Graphic.BaseObjectDuplicateMap?[animatedObject.BaseObjectModel];
+                var baseObject = timeline.Graphic.BaseObjectDuplicateMap?[animatedObject.BaseObjectModel] ?? animatedObject.BaseObjectModel;
                 AnimatedObjectModels.Add(animatedObject.Clone(baseObject)); 
             }
 
@@ -152,8 +152,9 @@ namespace GraphicEditor.App.ViewModel.Edit
                     // Any action other than Add or Remove replaces the whole object list with
                     // fresh entries built from the timeline's base objects. Assigning the property
                     // moves the handler to the new collection, and AddRange on it comes back
-                    // through this method as Add events. The channel list is not cleared here, so
-                    // channels of the dropped objects stay in it.
+                    // through this method as Add events. The channel list is cleared first, so
+                    // channels of the dropped objects leave it.
+                    AnimatedChannelModels?.Clear();
                     AnimatedObjectModels = new ObservableItemCollection<AnimatedObjectModel>();
                     AnimatedObjectModels.AddRange(Timeline.Graphic.BaseObjectModels.Select(x => new AnimatedObjectModel(x)));
                     break;

@@ -138,6 +138,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             _Kerning = copy.Kerning;
             _Leading = copy.Leading;
             _MonoSpace = copy.MonoSpace;
+            _MonoSpaceNumbers = copy.MonoSpaceNumbers;
             _Size = copy.Size;
             _Slant = copy.Slant;
             _SmallCaps = copy.SmallCaps;
@@ -145,7 +146,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             _Width = copy.Width;
             _Weight = copy.Weight;
             _Style = copy.Style;
-            // Face.Enabled, MonoSpaceNumbers and the id are not copied here.
+            // Face.Enabled and the id are not copied here.
             Face.Color = copy.Face.Color;
             Edge.Enabled = copy.Edge.Enabled;
             Edge.Size = copy.Edge.Size;

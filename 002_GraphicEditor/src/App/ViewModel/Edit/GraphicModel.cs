@@ -1056,6 +1056,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 		{
 			if (e.Action != NotifyCollectionChangedAction.Remove)
 			{
+				DirtyProjectOnCollectionChanged(sender, e);
 				return;
 			}
 			//the animated object is removed from the animation only if the object is removed

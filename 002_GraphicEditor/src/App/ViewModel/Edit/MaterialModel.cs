@@ -313,7 +313,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 				string thumbnailFile = null;
 				if (!String.IsNullOrEmpty(AnimationFolderName) && (AnimationFiles.Count > 0))
 				{
-					thumbnailFile = Path.Combine(Path.Combine(Project.ResourceFolder, AnimationFolderName), AnimationFiles[0]);
+					thumbnailFile = Path.Combine(Path.Combine(DestinationFolder, AnimationFolderName), AnimationFiles[0]);
 				}
 				else
 				{
@@ -424,7 +424,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 		{
 			string rootFolder = new DirectoryInfo(folderName).Name;
 			string destFolderRoot = Path.Combine(DestinationFolder, rootFolder);
-			AnimationFiles = new List<string>();
+			List<string> animationFiles = new List<string>();
 
 			// asks if the user wants to overwrite if the file already exists
 			MessageBoxResult messageBoxResult = MessageBoxResult.None;
@@ -434,7 +434,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 				string destFile = Path.Combine(destFolderRoot, filename);
 				// The file is listed before the overwrite check, so files that were skipped still
 				// appear in the sequence.
-				AnimationFiles.Add(filename);
+				animationFiles.Add(filename);
 
 				// When source and destination are the same path, ignoring case, nothing is copied.
 				if (!String.Equals(file, destFile, StringComparison.CurrentCultureIgnoreCase))
@@ -473,11 +473,14 @@ namespace GraphicEditor.App.ViewModel.Edit
 				}
 			}
 
-			// The property is set through InvokeAction, so the core update and the thumbnail
-			// rebuild run there.
+			// The file list and folder name are set together through InvokeAction, and the core
+			// update and the thumbnail rebuild run there, also when the folder name is unchanged.
 			InvokeAction(() =>
 			{
+				AnimationFiles = animationFiles;
 				AnimationFolderName = rootFolder;
+				RefreshThumbnail();
+				CoreAccess.UpdateMaterial(this);
 			});
 		}
 

@@ -40,6 +40,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 			// The material is resolved by id against the project's materials; if none matches, or
 			// the match is not a MaterialModel, the quad has no material.
 			_Material = graphic.ProjectModel.AllMaterials.FirstOrDefault(x => x.Id == quadObj.MaterialId) as MaterialModel;
+			_Material?.AddReference(this);
 			_Loop = quadObj.Loop;
 			_Mute = quadObj.Mute;
 			CoreNotify();
@@ -55,6 +56,7 @@ namespace GraphicEditor.App.ViewModel.Edit
 			_AnimationSpeed = source.AnimationSpeed;
 			_ScaleType = source.ScaleType;
 			_Material = source.Material as MaterialModel;
+			_Material?.AddReference(this);
 			_Loop = source.Loop;
 			_Mute = source.Mute;
 			CoreNotify();

@@ -23,6 +23,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             _Name = GraphicManager.GetDefaultTextName(graphic);
             _Text = "Text";
             _Font = graphic.Project.DefaultFont as FontModel;
+            _Font?.AddTextReference(this);
             _Alignment = Alignment.CenterMiddle;
             _WordWrapSize = 400;
             _SizeToFitWidth = 400;
@@ -42,6 +43,7 @@ namespace GraphicEditor.App.ViewModel.Edit
             // A negative FontId selects the project default font. A non-negative id that matches
             // no font leaves _Font null.
             _Font = (FontModel)(textObj.FontId >= 0 ? graphic.ProjectModel.AllFonts.FirstOrDefault(x => x.Id == textObj.FontId) : graphic.Project.DefaultFont);
+            _Font?.AddTextReference(this);
             _WordWrapEnabled = textObj.WordWrapEnabled;
             _WordWrapSize = textObj.WordWrapSize;
             _SizeToFitWidthEnabled = textObj.SizeToFitWidthEnabled;
@@ -66,9 +68,10 @@ namespace GraphicEditor.App.ViewModel.Edit
         protected TextObjectModel(TextObjectModel source, GraphicModel graphic) : base(source, graphic)
         {
             _Text = source.Text;
-            // The font is shared with the source, not copied, and no text reference is added to it
-            // here.
+            // The font is shared with the source, not copied, and the clone is added to its text
+            // references.
             _Font = (FontModel)source.Font;
+            _Font?.AddTextReference(this);
             _WordWrapEnabled = source.WordWrapEnabled;
             _WordWrapSize = source.WordWrapSize;
             _SizeToFitWidthEnabled = source.SizeToFitWidthEnabled;

@@ -42,7 +42,7 @@ namespace ScorebugEditor.App.ViewModel
 			string templateDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Templates");
 			if (Directory.Exists(templateDirectory))
 			{
-				foreach (string file in Directory.GetFiles(templateDirectory))
+				foreach (string file in Directory.GetFiles(templateDirectory, "*.xpf"))
 				{
 					string name = Path.GetFileNameWithoutExtension(file);
 					AvailableTemplates.Add(name);
@@ -60,8 +60,7 @@ namespace ScorebugEditor.App.ViewModel
 			string templateDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Templates");
 			if (!string.IsNullOrEmpty(SelectedTemplate))
 			{
-				// The path is always built with the .xpf extension, whatever extension the listed
-				// file had.
+				// Only .xpf files are listed, so the path is built with that extension.
 				return Path.Combine(templateDirectory, SelectedTemplate + ".xpf");
 			}
 			return null;
