@@ -351,7 +351,7 @@ namespace GraphicEditor.ViewModel
             get { return _ScaleX; }
             set
             {
-                _ScaleX = value;
+                _ScaleX = Math.Round(value, 2);
                 CoreAccess.ScaleObject(Graphic.Id, Id, ScaleX, ScaleY, 1.0);
                 NotifyPropertyChanged(nameof(ScaleX));
             }
@@ -560,12 +560,16 @@ namespace GraphicEditor.ViewModel
             var deltaY = absOldParentPos.Y - absNewParentPos.Y;
 
             // Detach first, then attach and move. MoveBy sends the new parent's id to the core, so
-            // the parent link has to be set before the move is applied.
+            // the parent link has to be set before the move is applied. When the delta moves
+            // nothing, MoveBy sends nothing, so the new parent's id is sent here instead.
             if (oldParent != null)
                 oldParent.ChildModels.Remove(this);
 
             SetParentInternal(newParent);
+            var before = Position;
             MoveBy(deltaX, deltaY);
+            if (Position == before)
+                CoreAccess.MoveObject(Graphic.Id, Id, X, Y, Z, Parent?.Id ?? -1);
         }
 
         #region Children

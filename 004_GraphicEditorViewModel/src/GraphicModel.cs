@@ -611,7 +611,8 @@ namespace GraphicEditor.ViewModel
             get => _IsPlaying;
             set
             {
-                _IsPlaying = false;
+                _IsPlaying = value;
+                NotifyPropertyChanged(nameof(IsPlaying));
             }
         }
 
@@ -1031,8 +1032,8 @@ namespace GraphicEditor.ViewModel
 
         /// <summary>
         /// The selected objects are serialized together with all their descendants, so the parent
-        /// ids inside the copy can be resolved on paste. A child that is itself selected can appear
-        /// twice in the copy.
+        /// ids inside the copy can be resolved on paste. A child that is itself selected appears
+        /// only once in the copy.
         /// </summary>
         public void Copy()
         {
@@ -1044,7 +1045,7 @@ namespace GraphicEditor.ViewModel
             }
 
             string save;
-            if (XmlHelper.SerializeToString(children.Select(Graphic.CreateObject).ToArray(), out save))
+            if (XmlHelper.SerializeToString(children.Distinct().Select(Graphic.CreateObject).ToArray(), out save))
             {
                 Clipboard.SetData(DataFormats.Text, save);
             }

@@ -48,7 +48,7 @@ namespace GraphicEditor.ViewModel
 			DeleteCommand = new DelegateCommand(x => Project.MaterialModels.Remove(this), false);
 			DuplicateCommand = new DelegateCommand(x =>
 				{
-					var materialModel = new MaterialModel(project, this);
+					var materialModel = new MaterialModel(Project, this);
 					Project.MaterialModels.Add(materialModel);
 					Project.SelectedMaterialModel = materialModel;
 				}, false);
@@ -83,11 +83,12 @@ namespace GraphicEditor.ViewModel
 		{
 			Color = Color.FromArgb(source.Color.A, source.Color.R, source.Color.G, source.Color.B);
 			Filename = source.Filename;
-			AnimationFolderName = source.AnimationFolderName;
 			// A fresh list, so the copy never shares its frame list with the source.
 			AnimationFiles = new List<string>();
 			if (source.AnimationFiles != null)
 				AnimationFiles.AddRange(source.AnimationFiles);
+			// Set after the frames, so the core update it sends carries them.
+			AnimationFolderName = source.AnimationFolderName;
 		}
 
 		public ProjectModel Project
@@ -159,6 +160,8 @@ namespace GraphicEditor.ViewModel
 				NotifyPropertyChanged("AnimationFolderName");
 
 				CoreAccess.UpdateMaterial(this);
+
+				RefreshThumbnail();
 			}
 		}
 

@@ -47,6 +47,7 @@ namespace GraphicEditor.ViewModel
             // A material id that matches no project material, or a match that is not a
             // MaterialModel, leaves Material null.
             _Material = graphic.Project.Materials.FirstOrDefault(x => x.Id == quadObj.MaterialId) as MaterialModel;
+            _Material?.AddReference(this);
             _Loop = quadObj.Loop;
             _Mute = quadObj.Mute;
 
@@ -54,7 +55,8 @@ namespace GraphicEditor.ViewModel
         }
 
         /// <summary>
-        /// Used by Clone. The copy shares the source's material instance instead of duplicating it.
+        /// Used by Clone. The copy shares the source's material instance instead of duplicating it,
+        /// and registers as one of its references.
         /// </summary>
         protected QuadObjectModel(QuadObjectModel source, GraphicModel graphic)
             : base(source, graphic)
@@ -65,6 +67,7 @@ namespace GraphicEditor.ViewModel
             _AnimationSpeed = source.AnimationSpeed;
             _ScaleType = source.ScaleType;
             _Material = source.Material as MaterialModel;
+            _Material?.AddReference(this);
             _Loop = source.Loop;
             _Mute = source.Mute;
 

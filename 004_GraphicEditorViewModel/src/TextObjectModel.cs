@@ -43,9 +43,9 @@ namespace GraphicEditor.ViewModel
             _Name = GraphicManager.GetDefaultTextName(graphic);
             _Text = "Text";
             // The "as" cast leaves the font null if the project default is not a FontModel.
-            // Assigning the field directly also skips the font reference registration that the
-            // Font setter performs.
+            // The field is assigned directly, so the font reference is registered here.
             _Font = graphic.Project.DefaultFont as FontModel;
+            _Font?.AddTextReference(this);
             _Alignment = Alignment.MIDDLELEFT;
             _WordWrapSize = 400;
             _SizeToFitWidth = 400;

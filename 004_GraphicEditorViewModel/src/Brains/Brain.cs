@@ -320,15 +320,14 @@ namespace GraphicEditor.ViewModel.Brains
 
         public bool Select(SelectEventArgs args)
         {
-            // Formatting a List<long> prints the type name, not the ids it contains.
-            string val = string.Format("SELECT: {0}", args.SelectedObjects);
+            string val = string.Format("SELECT: {0}", string.Join(", ", args.SelectedObjects));
             ViewModel.Log(val);
             return true;
         }
 
         public bool Delete(DeleteEventArgs args)
         {
-            string val = string.Format("DELETE: {0}", args.Ids);
+            string val = string.Format("DELETE: {0}", string.Join(", ", args.Ids));
             ViewModel.Log(val);
             return true;
         }

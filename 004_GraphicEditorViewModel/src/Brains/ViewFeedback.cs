@@ -53,8 +53,10 @@ namespace GraphicEditor.ViewModel.Brains
             if (args.SelectedObjects != null && ApplicationState.ViewModel.SelectedProject != null)
             {
                 // The graphic is looked up by args.GraphicId within the selected project. If no
-                // graphic matches, it is null and the loop below throws.
+                // graphic matches, the message is ignored.
                 GraphicModel graphic = ApplicationState.ViewModel.SelectedProject.GraphicModels.FirstOrDefault(x => x.Id == args.GraphicId);
+                if (graphic == null)
+                    return true;
 
                 foreach (long selection in args.SelectedObjects)
                 {
