@@ -38,14 +38,13 @@ namespace GraphicEditor.App.ViewModel.Brains
         }
         public bool Select(SelectEventArgs args)
         {
-            // The list is formatted with its type name, so the ids themselves are not written.
-            var text = string.Format("SELECT: {0}", args.SelectedObjects);
+            var text = string.Format("SELECT: {0}", string.Join(", ", args.SelectedObjects));
             ViewModel.Log(text);
             return true;
         }
         public bool Delete(DeleteEventArgs args)
         {
-            var text = string.Format("DELETE: {0}", args.Ids);
+            var text = string.Format("DELETE: {0}", string.Join(", ", args.Ids));
             ViewModel.Log(text);
             return true;
         }

@@ -761,8 +761,12 @@ namespace GraphicEditor.App.ViewModel.Edit
             // loop. This is why the assignment happens before the Add.
             SetParentInternal(newParent);
 
-            // Adjust based on old position to keep object in same visual spot
+            // Adjust based on old position to keep object in same visual spot. When the offset moves
+            // nothing, MoveBy sends nothing, so the new parent's id is sent here instead.
+            var before = Position;
             MoveBy(offsetX, offsetY);
+            if (Position == before)
+                CoreAccess.MoveObject(Graphic.Id, Id, X, Y, Z, Parent?.Id ?? -1);
         }
 
         /// <summary>
