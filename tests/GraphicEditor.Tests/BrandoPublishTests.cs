@@ -58,6 +58,11 @@ public class BrandoPublishTests
 		Assert.Equal(snipeId, Scalar("SELECT id FROM snipe WHERE scene = @p0", "Snipe1"));
 		Assert.Equal("2", Scalar("SELECT COUNT(*) FROM snipe_tag"));
 		Assert.Equal("0", Scalar("SELECT COUNT(*) FROM snipe_named"));
+
+		// A graphic whose name the scene column cannot hold fails the publish, leaving the snipes as they were.
+		project.GraphicList.Insert(0, new TestGraphic(new string('L', 256)));
+		publisher.Publish(null);
+		Assert.Equal("Headline 1 1 0 |Promo 1 1 0 |Snipe1 1 0 2 logo1:logo subtitle:text", Snipes());
 	}
 
 	[Fact]
@@ -70,6 +75,7 @@ public class BrandoPublishTests
 			new TestGraphic("NextGame", new TestObject("^next1", ObjectType.Text)),
 			new TestGraphic("Bumper1"),
 			new TestGraphic("Switcher1", new TestObject("caption1", ObjectType.Text)),
+			new TestGraphic("Switcher2", new TestObject("^Caption", ObjectType.Text)),
 			new TestGraphic("Rating"),
 			new TestGraphic("Other"));
 
@@ -85,14 +91,14 @@ public class BrandoPublishTests
 		Assert.False(first.L3Scenes[0].dynamicTags.Single().isText);
 		Assert.True(first.nextScenes.Single().hasNextTags);
 		Assert.Equal("Bumper1", first.bumperScenes.Single().name);
-		Assert.Equal(1, first.switcherScenes.Single().captions);
+		Assert.Equal(new[] { 1, 1 }, first.switcherScenes.Select(x => x.captions));
 		Assert.Equal("Rating", first.rating);
 
 		Channel second = channels[1];
 		Assert.True(second.shared);
 		Assert.Equal(new[] { "B:L3Name", "B:SnipeX" }, second.L3Scenes.Select(x => x.name));
 		Assert.Equal("B:Bug1", second.bugScenes.Single().name);
-		Assert.Equal("B:Switcher1", second.switcherScenes.Single().name);
+		Assert.Equal(new[] { "B:Switcher1", "B:Switcher2" }, second.switcherScenes.Select(x => x.name));
 		Assert.Equal("B:Rating", second.rating);
 	}
 

@@ -349,7 +349,7 @@ namespace Gears
                         {
                             // Looking for captions
 
-                            if (g.Objects.Any(x => string.Equals(x.Name, "Caption1", StringComparison.CurrentCultureIgnoreCase) || string.Equals(x.Name, "^caption")))
+                            if (g.Objects.Any(x => string.Equals(x.Name, "Caption1", StringComparison.CurrentCultureIgnoreCase) || string.Equals(x.Name, "^caption", StringComparison.CurrentCultureIgnoreCase)))
                                 _switcher.captions = 1;
                             else
                                 _switcher.captions = 0;
@@ -395,7 +395,7 @@ namespace Gears
         /// Syncs the snipe tables with the project. Every snipe is marked unavailable, each current
         /// graphic is updated or inserted with available=1, its tags are reconciled, rows still
         /// unavailable are removed, every channel is flagged, and then the transaction is
-        /// committed.
+        /// committed. A failure on the way rolls it all back.
         /// </summary>
         public void UpdateNamedSnipes()
         {
@@ -542,9 +542,10 @@ namespace Gears
                 }
                 catch (Exception ex)
                 {
-                    // A failure inside the per-snipe loop is only logged; cleanup and COMMIT below
-                    // still run on what was written.
+                    // A failure inside the per-snipe loop is logged and passed on, so the cleanup
+                    // and COMMIT below are skipped and the catch below rolls the sync back.
                     ErrorLog.Log(ex.Message);
+                    throw;
                 }
 
                 // remove the snipe tags, and snipe_named rows, with zero availability.
@@ -589,6 +590,12 @@ namespace Gears
             catch (Exception ex)
             {
                 ErrorLog.Log(ex.Message);
+                // A connection lost on the way is closed already, and its transaction with it.
+                if (Globals.db.m_dbConn.State == System.Data.ConnectionState.Open)
+                {
+                    Globals.db.m_dbCommand.CommandText = "ROLLBACK";
+                    Globals.db.m_dbCommand.ExecuteNonQuery();
+                }
             }
             Globals.db.Disconnect();
         }
