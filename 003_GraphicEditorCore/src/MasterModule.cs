@@ -34,10 +34,11 @@ namespace GraphicEditor.Core
         public static Action<String,Object> ProcessClientFeedback { get; set; }
     
         /// <summary>
-        /// Set by each new instance; EditorModel reads the current request context through it, so a
-        /// model may only be built inside a request.
+        /// Set by each new instance on the thread that serves its request; EditorModel reads the
+        /// current request context through it, so a model may only be built inside a request.
         /// </summary>
-        public static MasterModule Singleton { get; set; }
+        [ThreadStatic]
+        public static MasterModule Singleton;
         
 		public MasterModule ()
 		{
@@ -170,9 +171,8 @@ namespace GraphicEditor.Core
                 dynamic result = ReadCommands(since) ;
                 if (result.Length > 0)
                 {
-					// Commands found on the first read are removed once delivered to this client;
-					// those read after a wake-up are not removed.
-					RemoveCommands(result);
+					// Commands stay queued (AddCommand caps the queue), so every client polling with
+					// its own "since" receives them.
                     return result ;
                 }
 				else

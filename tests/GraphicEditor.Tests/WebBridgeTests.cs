@@ -49,7 +49,7 @@ public class WebBridgeTests
 	}
 
 	[Fact]
-	public void Monitor_ReturnsQueuedCommandAfterSinceOnce()
+	public void Monitor_ReturnsQueuedCommandAfterSinceToEveryPoller()
 	{
 		long since = CoreAccess.GetLastCommandId();
 		CoreAccess.RenameTimeline(7, "Intro");
@@ -58,7 +58,8 @@ public class WebBridgeTests
 		Assert.Equal(since + 1, (long)command["id"]);
 		Assert.Equal("rename", (string)command["method"]);
 		Assert.Equal("Intro", (string)command["data"]["name"]);
-		Assert.Equal("{}", Get("monitor?since=" + since + "&timeout=100"));
+		Assert.Equal(command.ToString(), Assert.Single(JArray.Parse(Get("monitor?since=" + since + "&timeout=1000"))).ToString());
+		Assert.Equal("{}", Get("monitor?since=" + (since + 1) + "&timeout=100"));
 	}
 
 	[Fact]
