@@ -34,7 +34,7 @@ public class BrandoPublishTests
 		Execute("DELETE FROM snipe_named; DELETE FROM snipe; DELETE FROM channel;" +
 			"INSERT INTO channel (name, deleted) VALUES (@p0, @p3), (@p1, @p3), (@p2, @p4)", "B", "A", "Closed", false, true);
 		TestObject title = new TestObject("^Title", ObjectType.Text);
-		TestGraphic gone = new TestGraphic("Gone", new TestObject("^Name", ObjectType.Text));
+		TestGraphic gone = new TestGraphic("Gone", new TestObject("^Name", ObjectType.Text), new TestObject("^name", ObjectType.Text));
 		TestProject project = new TestProject("Show",
 			new TestGraphic("Snipe1", title, new TestObject("^Logo1", ObjectType.Quad), new TestObject("Background", ObjectType.Quad)),
 			new TestGraphic("Promo", new TestObject("NextShow", ObjectType.Text), new TestObject("^channel", ObjectType.Text)),
@@ -45,7 +45,7 @@ public class BrandoPublishTests
 		Assert.Equal(new[] { "A", "B" }, (IEnumerable<string>)Property(publisher, "Channels"));
 		publisher.Publish(null);
 
-		Assert.Equal("Gone 1 0 1 name:text|Headline 1 1 0 |Promo 1 1 0 |Snipe1 1 0 2 logo1:logo title:text", Snipes());
+		Assert.Equal("Gone 1 0 2 name:text|Headline 1 1 0 |Promo 1 1 0 |Snipe1 1 0 2 logo1:logo title:text", Snipes());
 		Assert.Equal("0", Scalar("SELECT COUNT(*) FROM channel WHERE graphicsNeedUpdating = @p0", false));
 
 		string snipeId = Scalar("SELECT id FROM snipe WHERE scene = @p0", "Snipe1");

@@ -491,7 +491,8 @@ namespace Gears
                         foreach (var tag in snipe.dynamicTags)
                         {
                             SetParameter("@key", tag.name);
-                            if (snipe.inserted)
+                            // A tag name met again in a new snipe is looked up below, so it is stored once.
+                            if (snipe.inserted && !tags.ContainsKey(tag.name))
                             {
                                 Globals.db.m_dbCommand.CommandText =
                                     string.Format("INSERT INTO snipe_tag (resourceID, `key`, `type`) VALUES ({0}, @key, '{1}')",
