@@ -154,7 +154,7 @@ namespace GraphicEditor.Core
             try
             {
                 queueLock.EnterReadLock() ;
-                // Returns a copy, so the caller can remove the found items after the read lock is
+                // Returns a copy, so the caller can use the found items after the read lock is
                 // released.
                 return CommandQueue.Where(x => ((dynamic)x).id > since).ToArray();
             }

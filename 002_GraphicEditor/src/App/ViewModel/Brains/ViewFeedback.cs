@@ -52,8 +52,9 @@ namespace GraphicEditor.App.ViewModel.Brains
 
         /// <summary>
         /// Adds the reported ids to the selection of the graphic whose Id equals args.GraphicId.
-        /// An unknown graphic, ids with no matching object, or already selected, are skipped, so duplicates never add
-        /// twice. Existing selections are never cleared here, and the result is always true.
+        /// A message for an unknown graphic is ignored. Ids with no matching object, or already
+        /// selected, are skipped, so duplicates never add twice. Existing selections are never
+        /// cleared here, and the result is always true.
         /// </summary>
         public bool Select(SelectEventArgs args)
         {
