@@ -121,20 +121,20 @@ namespace Gears
 
                 foreach (Sybefen.GraphicSDK.IBaseObject o in g.Objects)
                 {
-                    string name2 = o.Name.ToLower();
+                    string objectName = o.Name.ToLower();
 
                     // Object names starting with "^" are live fields. "^now…" and "^next…" only
                     // set hasNextTags, "^channel" is skipped, and any other "^x" becomes tag "x"
                     // in lowercase. For example, an image named "^Logo1" gives tag "logo1" with
                     // isText false. A bare "^" is ignored.
-                    if (name2.StartsWith("^") && name2.Length > 1)
+                    if (objectName.StartsWith("^") && objectName.Length > 1)
                     {
-                        if (name2.StartsWith("^now") || name2.StartsWith("^next"))
+                        if (objectName.StartsWith("^now") || objectName.StartsWith("^next"))
                             _l3.hasNextTags = true;
-                        else if (name2 != "^channel")
+                        else if (objectName != "^channel")
                         {
                             DynamicTag tag = new DynamicTag();
-                            tag.name = name2.Remove(0, 1);
+                            tag.name = objectName.Remove(0, 1);
                             tag.isText = (o.Type == Sybefen.GraphicSDK.ObjectType.Text);
                             _l3.dynamicTags.Add(tag);
                         }
@@ -142,7 +142,7 @@ namespace Gears
                     else if (!_l3.hasNextTags)
                     {
                         // Look for next scen legacy name
-                        if (name2.StartsWith("now") || name2.StartsWith("next"))
+                        if (objectName.StartsWith("now") || objectName.StartsWith("next"))
                             _l3.hasNextTags = true;
                     }
                 }
@@ -160,13 +160,13 @@ namespace Gears
         /// becomes "Bug1" and "B:Bug1". Graphics are classified by the first matching prefix, in
         /// the order bug, l3/snipe, next, bumper, switcher, then an exact "rating".
         /// </summary>
-        public List<Channel> ReadProjects(List<string> _channels, Sybefen.GraphicSDK.IProject project)
+        public List<Channel> ReadProjects(List<string> channelNames, Sybefen.GraphicSDK.IProject project)
         {
             bool first = true;
 
             List<Channel> channels = new List<Channel>();
 
-            foreach (string unit in _channels)
+            foreach (string channelName in channelNames)
             {
 
                 // parse project and build internal data structures
@@ -179,12 +179,12 @@ namespace Gears
 
                 channels.Add(_channel);
 
-                _channel.name = unit;
+                _channel.name = channelName;
 
                 foreach (Sybefen.GraphicSDK.IGraphic g in project.Graphics)
                 {
-                    string name1 = g.Name.ToLower();
-                    if (name1.StartsWith("bug"))
+                    string graphicName = g.Name.ToLower();
+                    if (graphicName.StartsWith("bug"))
                     {
                         Bug _bug = new Bug();
 
@@ -195,22 +195,22 @@ namespace Gears
 
                         foreach (Sybefen.GraphicSDK.IBaseObject o in g.Objects)
                         {
-                            string name2 = o.Name.ToLower();
+                            string objectName = o.Name.ToLower();
 
                             // Checked before the caret rule, so "^countdown" sets hasCountdown and
                             // never becomes a dynamic tag.
-                            if (name2 == "countdown" || name2 == "^countdown")
+                            if (objectName == "countdown" || objectName == "^countdown")
                             {
                                 _bug.hasCountdown = true;
                             }
-                            else if (name2.StartsWith("^") && name2.Length > 1)
+                            else if (objectName.StartsWith("^") && objectName.Length > 1)
                             {
-                                if (name2.StartsWith("^now") || name2.StartsWith("^next"))
+                                if (objectName.StartsWith("^now") || objectName.StartsWith("^next"))
                                     _bug.hasNextTags = true;
-                                else if (name2 != "^channel")
+                                else if (objectName != "^channel")
                                 {
                                     DynamicTag tag = new DynamicTag();
-                                    tag.name = name2.Remove(0, 1);
+                                    tag.name = objectName.Remove(0, 1);
                                     tag.isText = (o.Type == Sybefen.GraphicSDK.ObjectType.Text);
                                     _bug.dynamicTags.Add(tag);
                                 }
@@ -218,14 +218,14 @@ namespace Gears
                             else if (!_bug.hasNextTags)
                             {
                                 // Look for next scen legacy name
-                                if (name2.StartsWith("now") || name2.StartsWith("next"))
+                                if (objectName.StartsWith("now") || objectName.StartsWith("next"))
                                     _bug.hasNextTags = true;
                             }
                         }
 
                         _channel.bugScenes.Add(_bug);
                     }
-                    else if (name1.StartsWith("l3") || name1.StartsWith("snipe"))
+                    else if (graphicName.StartsWith("l3") || graphicName.StartsWith("snipe"))
                     {
                         L3 _l3 = new L3();
 
@@ -237,16 +237,16 @@ namespace Gears
                         // Look for next tags
                         foreach (Sybefen.GraphicSDK.IBaseObject o in g.Objects)
                         {
-                            string name2 = o.Name.ToLower();
+                            string objectName = o.Name.ToLower();
 
-                            if (name2.StartsWith("^") && name2.Length > 1)
+                            if (objectName.StartsWith("^") && objectName.Length > 1)
                             {
-                                if (name2.StartsWith("^now") || name2.StartsWith("^next"))
+                                if (objectName.StartsWith("^now") || objectName.StartsWith("^next"))
                                     _l3.hasNextTags = true;
-                                else if (name2 != "^channel")
+                                else if (objectName != "^channel")
                                 {
                                     DynamicTag tag = new DynamicTag();
-                                    tag.name = name2.Remove(0, 1);
+                                    tag.name = objectName.Remove(0, 1);
                                     tag.isText = (o.Type == Sybefen.GraphicSDK.ObjectType.Text);
                                     _l3.dynamicTags.Add(tag);
                                 }
@@ -254,14 +254,14 @@ namespace Gears
                             else if (!_l3.hasNextTags)
                             {
                                 // Look for next scen legacy name
-                                if (name2.StartsWith("now") || name2.StartsWith("next"))
+                                if (objectName.StartsWith("now") || objectName.StartsWith("next"))
                                     _l3.hasNextTags = true;
                             }
                         }
 
                         _channel.L3Scenes.Add(_l3);
                     }
-                    else if (name1.StartsWith("next"))
+                    else if (graphicName.StartsWith("next"))
                     {
                         Next _next = new Next();
 
@@ -273,16 +273,16 @@ namespace Gears
                         // Look for next tags
                         foreach (Sybefen.GraphicSDK.IBaseObject o in g.Objects)
                         {
-                            string name2 = o.Name.ToLower();
+                            string objectName = o.Name.ToLower();
 
-                            if (name2.StartsWith("^") && name2.Length > 1)
+                            if (objectName.StartsWith("^") && objectName.Length > 1)
                             {
-                                if (name2.StartsWith("^now") || name2.StartsWith("^next"))
+                                if (objectName.StartsWith("^now") || objectName.StartsWith("^next"))
                                     _next.hasNextTags = true;
-                                else if (name2 != "^channel")
+                                else if (objectName != "^channel")
                                 {
                                     DynamicTag tag = new DynamicTag();
-                                    tag.name = name2.Remove(0, 1);
+                                    tag.name = objectName.Remove(0, 1);
                                     tag.isText = (o.Type == Sybefen.GraphicSDK.ObjectType.Text);
                                     _next.dynamicTags.Add(tag);
                                 }
@@ -290,14 +290,14 @@ namespace Gears
                             else if (!_next.hasNextTags)
                             {
                                 // Look for next scen legacy name
-                                if (name2.StartsWith("now") || name2.StartsWith("next"))
+                                if (objectName.StartsWith("now") || objectName.StartsWith("next"))
                                     _next.hasNextTags = true;
                             }
                         }
 
                         _channel.nextScenes.Add(_next);
                     }
-                    else if (name1.StartsWith("bumper"))
+                    else if (graphicName.StartsWith("bumper"))
                     {
                         Bumper _bumper = new Bumper();
 
@@ -309,16 +309,16 @@ namespace Gears
                         // Look for next tags
                         foreach (Sybefen.GraphicSDK.IBaseObject o in g.Objects)
                         {
-                            string name2 = o.Name.ToLower();
+                            string objectName = o.Name.ToLower();
 
-                            if (name2.StartsWith("^") && name2.Length > 1)
+                            if (objectName.StartsWith("^") && objectName.Length > 1)
                             {
-                                if (name2.StartsWith("^now") || name2.StartsWith("^next"))
+                                if (objectName.StartsWith("^now") || objectName.StartsWith("^next"))
                                     _bumper.hasNextTags = true;
-                                else if (name2 != "^channel")
+                                else if (objectName != "^channel")
                                 {
                                     DynamicTag tag = new DynamicTag();
-                                    tag.name = name2.Remove(0, 1);
+                                    tag.name = objectName.Remove(0, 1);
                                     tag.isText = (o.Type == Sybefen.GraphicSDK.ObjectType.Text);
                                     _bumper.dynamicTags.Add(tag);
                                 }
@@ -326,14 +326,14 @@ namespace Gears
                             else if (!_bumper.hasNextTags)
                             {
                                 // Look for next scen legacy name
-                                if (name2.StartsWith("now") || name2.StartsWith("next"))
+                                if (objectName.StartsWith("now") || objectName.StartsWith("next"))
                                     _bumper.hasNextTags = true;
                             }
                         }
 
                         _channel.bumperScenes.Add(_bumper);
                     }
-                    else if (name1.StartsWith("switcher"))
+                    else if (graphicName.StartsWith("switcher"))
                     {
                         Switcher _switcher = new Switcher();
 
@@ -357,7 +357,7 @@ namespace Gears
                             _channel.switcherScenes.Add(_switcher);
                         }
                     }
-                    else if (name1 == "rating")
+                    else if (graphicName == "rating")
                     {
                         // Only the rating graphic's existence is recorded; a shared channel gets
                         // "name:Rating".
