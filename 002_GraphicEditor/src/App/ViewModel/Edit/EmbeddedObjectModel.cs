@@ -88,7 +88,7 @@ namespace GraphicEditor.App.ViewModel.Edit
                 {
                     // The setter runs on both do and undo; it stores the value and then raises the
                     // UI and core updates through InvokeAction.
-                    Action<double> setX = x => 
+                    Action<double> setWidth = x => 
                     {
                         _Width = x;
                         InvokeAction(() => 
@@ -102,7 +102,7 @@ namespace GraphicEditor.App.ViewModel.Edit
                     };
                     // ChangeProperty takes the old value from the field and the setter, so this
                     // change can be undone.
-                    ChangeProperty("Width", ref _Width, val, setX);
+                    ChangeProperty("Width", ref _Width, val, setWidth);
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace GraphicEditor.App.ViewModel.Edit
                 {
                     // Height mirrors Width: the stored value is whole, and Y is raised alongside
                     // Height.
-                    Action<double> setY = y =>
+                    Action<double> setHeight = y =>
                     {
                         _Height = y;
                         InvokeAction(() =>
@@ -133,7 +133,7 @@ namespace GraphicEditor.App.ViewModel.Edit
                             CoreNotify();
                         });
                     };
-                    ChangeProperty("Height", ref _Height, val, setY);
+                    ChangeProperty("Height", ref _Height, val, setHeight);
                 }
             }
         }
@@ -173,8 +173,8 @@ namespace GraphicEditor.App.ViewModel.Edit
                 if (_Mute != value)
                 {
                     // Mute goes through the same undoable path as Location.
-                    Action<bool> setLocation = x => _Mute = x;
-                    Action<bool> update = CreateUpdate("Mute", setLocation, CoreNotify);
+                    Action<bool> setMute = x => _Mute = x;
+                    Action<bool> update = CreateUpdate("Mute", setMute, CoreNotify);
 
                     ChangeProperty("Mute", ref _Mute, value, update);
                 }

@@ -1345,10 +1345,10 @@ namespace GraphicEditor.App.ViewModel.Edit
 				{
 					continue;
 				}
-				var textObj = obj as QuadObjectModel;
-				if (textObj != null)
+				var quadObj = obj as QuadObjectModel;
+				if (quadObj != null)
 				{
-					textObj.Material = mat;
+					quadObj.Material = mat;
 				}
 			}
 		}
