@@ -947,10 +947,10 @@ namespace GraphicEditor.App.ViewModel.Edit
 			var baseObjects = XmlHelper.DeserializeFromString<BaseObject[]>(Clipboard.GetData(DataFormats.Text) as string);
 			// Maps each pasted object's old id to its new model, so later objects can find a
 			// parent that was pasted before them.
-			var dictionary = new Dictionary<long, BaseObjectModel>();
+			var pastedByOldId = new Dictionary<long, BaseObjectModel>();
 			// Holds pasted objects whose parent has not been seen yet, keyed by the model and
 			// valued by the parent's old id.
-			var dictionary1 = new Dictionary<BaseObjectModel, long>();
+			var waitingForParent = new Dictionary<BaseObjectModel, long>();
 			if (baseObjects == null)
 			{
 				return;
@@ -969,28 +969,28 @@ namespace GraphicEditor.App.ViewModel.Edit
 
 				if (obj != null)
 				{
-					dictionary.Add(oldid, obj);
+					pastedByOldId.Add(oldid, obj);
 					// The parent came earlier in the payload, so the child is linked to its pasted
 					// copy straight away.
-					if (dictionary.ContainsKey(baseObject.ParentId))
+					if (pastedByOldId.ContainsKey(baseObject.ParentId))
 					{
-						var baseObjectModel = dictionary[baseObject.ParentId];
-						obj.PasteParent(baseObjectModel);
+						var pastedParent = pastedByOldId[baseObject.ParentId];
+						obj.PasteParent(pastedParent);
 					}
 					else
 					{
-						dictionary1.Add(obj, baseObject.ParentId);
+						waitingForParent.Add(obj, baseObject.ParentId);
 					}
 
 					// Goes over a snapshot with ToList, because matching entries are removed
 					// inside the loop. A waiting child that finds its parent here is linked to
 					// the newly pasted obj.
-					foreach (var keyValuePair in dictionary1.ToList())
+					foreach (var waiting in waitingForParent.ToList())
 					{
-						if (keyValuePair.Value == oldid)
+						if (waiting.Value == oldid)
 						{
-							keyValuePair.Key.PasteParent(obj);
-							dictionary1.Remove(keyValuePair.Key);
+							waiting.Key.PasteParent(obj);
+							waitingForParent.Remove(waiting.Key);
 						}
 					}
 					BaseObjectModels.Add(obj);
@@ -998,12 +998,12 @@ namespace GraphicEditor.App.ViewModel.Edit
 			}
 			// Whatever is still waiting here has no parent inside the pasted set. Only when there
 			// is no target parent do these become top-level children of the graphic.
-			foreach (var keyValuePair2 in dictionary1)
+			foreach (var waiting in waitingForParent)
 			{
-				keyValuePair2.Key.PasteParent(parentModel);
+				waiting.Key.PasteParent(parentModel);
 				if (parentModel == null)
 				{
-					ChildModels.Add(keyValuePair2.Key);
+					ChildModels.Add(waiting.Key);
 				}
 			}
 		}
