@@ -57,8 +57,7 @@ namespace GraphicEditor.App.ViewModel.Brains
         }
         public bool Refresh()
         {
-            var text = string.Format("REFRESH");
-            ViewModel.Log(text);
+            ViewModel.Log("REFRESH");
             return true;
         }
         public void RaiseUpdate(UpdateEventArgs e)

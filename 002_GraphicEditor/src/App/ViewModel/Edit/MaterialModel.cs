@@ -361,15 +361,15 @@ namespace GraphicEditor.App.ViewModel.Edit
 		/// References are held weakly so that this material does not keep quads alive. Adding the
 		/// same object twice stores two entries.
 		/// </summary>
-		public void AddReference(object text)
+		public void AddReference(object obj)
 		{
-			Objects.Add(new WeakReference(text));
+			Objects.Add(new WeakReference(obj));
 		}
 
-		public void RemoveReference(object text)
+		public void RemoveReference(object obj)
 		{
 			// Only the first entry pointing at the object is removed.
-			WeakReference removeThis = Objects.FirstOrDefault(x => x.Target == text);
+			WeakReference removeThis = Objects.FirstOrDefault(x => x.Target == obj);
 
 			if (removeThis != null)
 			{
