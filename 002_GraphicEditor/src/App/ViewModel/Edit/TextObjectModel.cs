@@ -108,8 +108,8 @@ namespace GraphicEditor.App.ViewModel.Edit
                     // restoring an old value cannot record a new undo step.
                     Action<string> undo = x => { _Text = x; };
                     Action updateCore = CoreNotify;
-                    // The string key passed to CreateUpdate identifies the property in the undo
-                    // record. Keep it matching the property name.
+                    // The string passed to CreateUpdate is the name raised in the change
+                    // notification, so it must match the property name.
                     var action = CreateUpdate("Text", undo, updateCore);
                     ChangeProperty(nameof(Text), ref _Text, value, action);
                 }

@@ -5,8 +5,8 @@ using System;
 namespace GraphicEditor.App.ViewModel.Undo
 {
     /// <summary>
-    /// Undo entry for a change to a single object, identified by its object, graphic and project
-    /// ids. The callbacks receive this action so they can find the live object again by those ids.
+    /// Undo entry for a change to a single object, identified by its object and graphic ids and its
+    /// project name. The callbacks receive this action so they can find the live object again by those.
     /// </summary>
     public class ObjectUndoAction : UndoAction
     {
