@@ -241,7 +241,7 @@ namespace GraphicEditor.App.ViewModel.Edit
         }
 
         /// <summary>
-        /// The rendered name of the font.
+        /// The font's name under its folder's path.
         /// </summary>
         public string FullName
         {

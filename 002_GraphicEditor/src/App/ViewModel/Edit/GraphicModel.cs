@@ -33,8 +33,8 @@ namespace GraphicEditor.App.ViewModel.Edit
 			ToggleVisibilityCommand = new DelegateCommand(x => Visible = !Visible);
 			ToggleLockCommand = new DelegateCommand(x => Locked = !Locked);
 			PlaybackCommand = new DelegateCommand(ProcessPlaybackCommand);
-			// The selection collection is created through InvokeAction, which suggests it is bound
-			// to the UI and must be made on that thread.
+			// The selection collection is created through InvokeAction, because it is bound to the
+			// UI and must be made on that thread.
 			InvokeAction(() =>
 			{
 				SelectedObjectModels = new ObservableCollection<BaseObjectModel>();
