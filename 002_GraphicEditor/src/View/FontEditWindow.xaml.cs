@@ -76,7 +76,7 @@ namespace GraphicEditor.View
             Color? color = ShowColorEditorDialog(sender, model.Face, this);
             if (color.HasValue)
             {
-                ((IColorable)model.Face).Color = color.Value;
+                model.Face.Color = color.Value;
             }
         }
 
@@ -91,7 +91,7 @@ namespace GraphicEditor.View
             Color? color = ShowColorEditorDialog(sender, model.Edge, this);
             if (color.HasValue)
             {
-                ((IColorable)model.Edge).Color = color.Value;
+                model.Edge.Color = color.Value;
             }
         }
 
@@ -106,7 +106,7 @@ namespace GraphicEditor.View
             Color? color = ShowColorEditorDialog(sender, model.Shadow, this);
             if (color.HasValue)
             {
-                ((IColorable)model.Shadow).Color = color.Value;
+                model.Shadow.Color = color.Value;
             }
         }
 
