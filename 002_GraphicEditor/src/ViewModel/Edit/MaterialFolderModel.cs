@@ -47,7 +47,7 @@ namespace GraphicEditor.ViewModel.Edit
 			{
 				// An unchanged name returns here. This skips NotifyNameChanged, which walks every
 				// material in the subtree.
-				if (!(_Name != value))
+				if (_Name == value)
 				{
 					return;
 				}
@@ -194,10 +194,10 @@ namespace GraphicEditor.ViewModel.Edit
 		{
 			get
 			{
-				ObservableItemCollection<ModelBase> observableItemCollection = new ObservableItemCollection<ModelBase>();
-				observableItemCollection.AddRange(Folders);
-				observableItemCollection.AddRange(Materials);
-				return observableItemCollection;
+				ObservableItemCollection<ModelBase> collection = new ObservableItemCollection<ModelBase>();
+				collection.AddRange(Folders);
+				collection.AddRange(Materials);
+				return collection;
 			}
 		}
 		public ModelBase SelectedItem
@@ -308,9 +308,9 @@ namespace GraphicEditor.ViewModel.Edit
 			NotifyPropertyChanged("Name");
 			NotifyPropertyChanged("Path");
 			Project.MaterialsUpdated();
-			foreach (MaterialModel allMaterial in AllMaterials)
+			foreach (MaterialModel material in AllMaterials)
 			{
-				allMaterial.NotifyNameChanged();
+				material.NotifyNameChanged();
 			}
 		}
 		private void Init(ProjectModel project, long id, string name)
