@@ -60,8 +60,7 @@ namespace GraphicEditor.App
 					{
 						return null;
 					}
-					var response = new GenericFileResponse(localPath);
-					return response;
+					return new GenericFileResponse(localPath);
 				}
 			}
 			catch (Exception ex)
@@ -122,7 +121,7 @@ namespace GraphicEditor.App
 
 		private static Response ReturnImage(String localPath)
 		{
-			var response = new Response
+			return new Response
 			{
 				ContentType = "application/octet-stream",
 				Contents = s =>
@@ -136,7 +135,6 @@ namespace GraphicEditor.App
 					}
 				}
 			};
-			return response;
 		}
 
 		private static Response ReturnVideo(String localPath)
