@@ -41,10 +41,10 @@ namespace GraphicEditor.ViewModel.Animation
             // parameter does nothing.
             AddKeyframeCommand = new DelegateCommand(x =>
             {
-                var x1 = (object[]) x;
-                if (x1 == null) return;
-                var time = (double) x1[0];
-                var value = (double) x1[1];
+                var timeAndValue = (object[]) x;
+                if (timeAndValue == null) return;
+                var time = (double) timeAndValue[0];
+                var value = (double) timeAndValue[1];
                 AddKeyframe(time, value);
             });
             RemoveKeyframeCommand = new DelegateCommand(x => RemoveKeyframe((double) x));

@@ -10,15 +10,15 @@ namespace GraphicEditor.ViewModel.Animation
     /// </summary>
     public class ObjectNodeModel : ModelBase
     {
-        public ObjectNodeModel(BaseObjectModel obj, AnimationModel ani = null)
+        public ObjectNodeModel(BaseObjectModel obj, AnimationModel animation = null)
         {
             // Reuses the object's entry in the animation or creates and registers one, so each
             // object has one entry per animation. Without an animation the entry is only created.
-            AnimatedObject = ani?.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
+            AnimatedObject = animation?.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
             if (AnimatedObject == null)
             {
                 AnimatedObject = new AnimatedObjectModel(obj);
-                ani?.AnimatedObjectModels.Add(AnimatedObject);
+                animation?.AnimatedObjectModels.Add(AnimatedObject);
             }
         }
 
