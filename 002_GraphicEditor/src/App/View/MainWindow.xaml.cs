@@ -110,7 +110,7 @@ namespace GraphicEditor.App.View
         /// <summary>
         /// Autosave ticks once per second on a background thread, so it never keeps the process
         /// alive. The counter counts seconds: with AutoSaveMinutes = 5, i climbs to 300 and the
-        /// save fires on the next tick, about 301 seconds in. A value of zero or less disables
+        /// save fires on the next tick, about 300 seconds in. A value of zero or less disables
         /// autosave and resets the count.
         /// </summary>
         private void CreateSaveThread()
