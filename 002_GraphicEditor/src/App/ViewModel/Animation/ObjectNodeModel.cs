@@ -12,14 +12,14 @@ namespace GraphicEditor.App.ViewModel.Animation
         /// Without an animation, the AnimatedObjectModel is created standalone and attached to
         /// nothing. With one, an existing entry is reused or a new one is appended.
         /// </summary>
-        public ObjectNodeModel(BaseObjectModel obj, AnimationModel ani = null)
+        public ObjectNodeModel(BaseObjectModel obj, AnimationModel animation = null)
         {
-            AnimatedObject = ani?.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
+            AnimatedObject = animation?.AnimatedObjectModels.FirstOrDefault(x => x.Object == obj);
 
             if (AnimatedObject == null)
             {
                 AnimatedObject = new AnimatedObjectModel(obj);
-                ani?.AnimatedObjectModels.Add(AnimatedObject);
+                animation?.AnimatedObjectModels.Add(AnimatedObject);
             }
         }
 
