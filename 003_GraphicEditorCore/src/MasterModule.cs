@@ -38,11 +38,11 @@ namespace GraphicEditor.Core
         /// current request context through it, so a model may only be built inside a request.
         /// </summary>
         [ThreadStatic]
-        public static MasterModule Singleton;
+        public static MasterModule Current;
         
 		public MasterModule ()
 		{
-            Singleton = this ;
+            Current = this ;
             
 			Get ["/"] = parameters => {
                 EditorModel model = new EditorModel();
@@ -57,8 +57,7 @@ namespace GraphicEditor.Core
 				dynamic timeout = Request.Query["timeout"] ;
                // since and timeout convert to long and int on the GetCommands call; a missing or
                // non-numeric value throws before any reading.
-               dynamic response = GetCommands(since, timeout); 
-               return response ;
+               return GetCommands(since, timeout);
 			};
 			Get ["/current"] = parameters => {
                 ErrorLog.Log(ErrorLogType.Debug, "GET/current");
@@ -70,14 +69,14 @@ namespace GraphicEditor.Core
 					// /monitor from that id.
 					current.since = CoreAccess.GetLastCommandId() ; 
                 
-                    String response = Newtonsoft.Json.JsonConvert.SerializeObject(current, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings{ ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() } );  
+                    String json = Newtonsoft.Json.JsonConvert.SerializeObject(current, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings{ ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() } );  
 
                     // Nancy turns the string into a response body; the content type is set by hand
                     // because the JSON was serialized here.
-                    Response Return = (Response)response;
-                    Return.ContentType = "application/json";
+                    Response response = json;
+                    response.ContentType = "application/json";
 
-                    return Return ;
+                    return response ;
                 }
 				else 
 					return new { Id=CoreAccess.GetNextCommandId()} ;
@@ -188,8 +187,7 @@ namespace GraphicEditor.Core
     		            {
     		                if (waitHandle.WaitOne(timeout))
     		                {
-        		                result = ReadCommands(since) ;
-    		                    return result; 
+    		                    return ReadCommands(since) ;
     		                }
     		            }
     					finally

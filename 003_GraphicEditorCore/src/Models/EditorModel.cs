@@ -16,11 +16,11 @@ namespace GraphicEditor.Core.Models
             Name = DateTime.Now.ToString();
             // The surrounding double quotes are part of the value so the view can emit it as a
             // script string literal.
-            Root = "\"" + MasterModule.Singleton.Context.Request.Url.SiteBase + "/\"" ;
-            ResourceFolder = "\"" + MasterModule.Singleton.Context.Request.Url.SiteBase + "/project/\"" ;
+            Root = "\"" + MasterModule.Current.Context.Request.Url.SiteBase + "/\"" ;
+            ResourceFolder = "\"" + MasterModule.Current.Context.Request.Url.SiteBase + "/project/\"" ;
 
             // The request context is kept on the model so the view can read it.
-            Context = MasterModule.Singleton.Context;
+            Context = MasterModule.Current.Context;
         }
         
         public String Name { get; set; }
