@@ -347,8 +347,7 @@ namespace GraphicEditor.Core
         }
 
         /// <summary>
-        /// Only null is rejected here, so a timeline with Id 0 is still sent. The payload key is
-        /// "timeline" even though the local variable has a different name.
+        /// Only null is rejected here, so a timeline with Id 0 is still sent.
         /// </summary>
         public static bool UpdateTimeline(ITimeline obj)
         {
@@ -359,10 +358,10 @@ namespace GraphicEditor.Core
 
             ErrorLog.Log(ErrorLogType.Debug, string.Format("UpdateTimeline id={0}", obj.Id));
             
-            Serialization.Timeline animation = new Serialization.Timeline(obj);
+            Serialization.Timeline timeline = new Serialization.Timeline(obj);
 
             MasterModule.AddCommand(new { id = commandId++, method = "update",
-                data = new { type = "timeline", timeline = animation } });
+                data = new { type = "timeline", timeline } });
 
             return true;
         }
@@ -454,7 +453,7 @@ namespace GraphicEditor.Core
         /// </summary>
         public static bool Reload()
         {
-            ErrorLog.Log(ErrorLogType.Debug, string.Format("Reload"));
+            ErrorLog.Log(ErrorLogType.Debug, "Reload");
 
             MasterModule.AddCommand(new { id = commandId++, method = "reload" });
 
@@ -463,7 +462,7 @@ namespace GraphicEditor.Core
 
         public static bool Dump()
         {
-            ErrorLog.Log(ErrorLogType.Debug, string.Format("Dump"));
+            ErrorLog.Log(ErrorLogType.Debug, "Dump");
 
             MasterModule.AddCommand(new { id = commandId++, method = "dump" });
 
@@ -478,7 +477,7 @@ namespace GraphicEditor.Core
         /// </summary>
         public static bool RefreshFonts(List<IFont> fonts)
         {
-            ErrorLog.Log(ErrorLogType.Debug, string.Format("RefreshFonts"));
+            ErrorLog.Log(ErrorLogType.Debug, "RefreshFonts");
 
             var list = fonts.Select(x => new
             {
