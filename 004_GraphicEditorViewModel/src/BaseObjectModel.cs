@@ -335,9 +335,7 @@ namespace GraphicEditor.ViewModel
             set
             {
                 // The angle is rounded to two decimals and sent as rotation about Z only.
-                var newValue = Math.Round(value, 2);
-
-                _RotationZ = newValue;
+                _RotationZ = Math.Round(value, 2);
                 CoreAccess.RotateObject(Graphic.Id, Id, 0, 0, RotationZ);
                 NotifyPropertyChanged(nameof(RotationZ));
             }
@@ -366,8 +364,7 @@ namespace GraphicEditor.ViewModel
             set
             {
                 // The core always receives both scale factors, with 1.0 for Z.
-                var newValue = Math.Round(value, 2);
-                _ScaleY = newValue;
+                _ScaleY = Math.Round(value, 2);
                 CoreAccess.ScaleObject(Graphic.Id, Id, ScaleX, ScaleY, 1.0);
                 NotifyPropertyChanged(nameof(ScaleY));
             }

@@ -157,7 +157,7 @@ namespace GraphicEditor.ViewModel
 
         public ProjectModel Project
         {
-            get { return (ProjectModel)this._Project; }
+            get { return this._Project; }
         }
 
         public long Id

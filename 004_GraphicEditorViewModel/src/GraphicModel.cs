@@ -565,8 +565,7 @@ namespace GraphicEditor.ViewModel
 
         public ITimeline CreateTimeline()
         {
-            TimelineModel model = new TimelineModel(this);
-            return model;
+            return new TimelineModel(this);
         }
 
         public IBaseObject CreateObject(BaseObject obj)
@@ -1007,7 +1006,7 @@ namespace GraphicEditor.ViewModel
 
         /// <summary>
         /// This advances NextObjectId past any id already used by an object. For example, with
-        /// NextObjectId at 1000 and objects 1000 and 1001 present, the method returns 1001 and
+        /// NextObjectId at 1000 and objects 1000 and 1001 present, the method returns 1002 and
         /// leaves NextObjectId at 1003.
         /// </summary>
         public long GenerateUniqueId()

@@ -261,15 +261,15 @@ namespace GraphicEditor.ViewModel
 			return Name;
 		}
 
-		public void AddReference(object text)
+		public void AddReference(object obj)
 		{
-			Objects.Add(new WeakReference(text));
+			Objects.Add(new WeakReference(obj));
 		}
 
-		public void RemoveReference(object text)
+		public void RemoveReference(object obj)
 		{
 			// Only the first weak reference whose target matches is removed.
-			var weakref = Objects.FirstOrDefault(x => x.Target == text);
+			var weakref = Objects.FirstOrDefault(x => x.Target == obj);
 			if (weakref != null)
 				Objects.Remove(weakref);
 		}

@@ -341,7 +341,7 @@ namespace GraphicEditor.ViewModel.Brains
 
         public bool Refresh()
         {
-            string val = string.Format("REFRESH");
+            string val = "REFRESH";
             ViewModel.Log(val);
             return true;
         }

@@ -57,7 +57,7 @@ namespace GraphicEditor.ViewModel.Brains
         void RaiseSelect(SelectEventArgs e);
 
         /// <summary>
-        /// Riase the deletion event.
+        /// Raise the deletion event.
         /// </summary>
         /// <param name="e">The arguments for the deletion event.</param>
         void RaiseDelete(DeleteEventArgs e);
