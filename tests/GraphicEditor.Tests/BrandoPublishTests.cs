@@ -12,7 +12,7 @@ using Xunit;
 
 /// <summary>
 /// Brando's publishing of a project's graphics as snipes, against the test database on this
-/// machine that .ci/run creates from 001_Sybefen/src/Gears/brando.sql.
+/// machine that .ci/run creates from Sybefen/src/Gears/brando.sql.
 /// Brando's ProductManager overrides a member typed with WPF's UserControl and cannot load under
 /// Mono, so the publisher is made through the same ProjectPublishModel constructor that its
 /// CreatePublisher calls, and its FormatTagName mend is checked by reading.
